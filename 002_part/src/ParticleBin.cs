@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no state or behaviour.
+/// </summary>
+public class ParticleBin : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () 
+	{
+	
+	}
+	
+	// Update is called once per frame
+	void Update () 
+	{
+	
+	}
+}

@@ -1,0 +1,105 @@
+using UnityEngine;
+using System.Collections;
+
+public class SL_DragIon : MonoBehaviour
+{
+    public bool isDraggable = true;
+	public float returnSpeed = 0.8f;
+	public Vector3 offset;
+	public bool isDrag;
+	public Vector3 startPosition;
+	private Vector3 mousePosition;
+	[HideInInspector]
+	public CharacterController cc;
+
+
+	// Use this for initialization
+	void Start () {
+		cc = gameObject.GetComponent<CharacterController> ();
+        if (Game.instance.options.condition == ResearchCondition.Observational)
+        {
+            isDraggable = false;
+        }
+
+        isDrag = false;
+    }
+
+	void Awake()
+	{
+		cc = gameObject.GetComponent<CharacterController>();
+		startPosition = transform.position;
+	}
+
+	// Update is called once per frame
+	void Update () {
+        if (!Game.instance.acceptInputs)
+        {
+            return;
+        }
+        mousePosition = WELVEVELInput.instance.users[0].worldPosition;
+    }
+
+	void moveToMouse(){
+		// Keeps the ion on its starting depth plane so dragging works only in screen space.
+		Vector3 tempMP = new Vector3(mousePosition.x, mousePosition.y, startPosition.z);
+		Vector3 tempPos = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
+		Vector3 direction = ((tempMP+offset)-tempPos).normalized;
+		direction = (tempMP + offset) - tempPos;
+		// Movement along y is discarded, so the drag only follows the pointer horizontally.
+		direction.y = 0;
+		cc.Move (direction);
+	}
+
+	IEnumerator returnToStart(){
+		isDrag = false;
+		this.StopAllCoroutines ();
+
+		// Steps toward the start each frame until within about 0.32 units, then snaps exactly onto
+		// it.
+		while((this.transform.position - startPosition).sqrMagnitude > .1f){
+			Vector3 flatPosition = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
+			Vector3 moveDelta = ((startPosition+offset)-flatPosition).normalized;
+			cc.Move(moveDelta * returnSpeed);
+			yield return null;
+		}
+
+		this.transform.position = startPosition;
+		yield return null;
+	}
+
+    public void OnMouseDown() {
+
+        if (Game.instance.acceptInputs && isDraggable)
+        {
+            isDrag = true;
+            // moveToMouse is not an iterator, so starting it by name as a coroutine gives no
+            // per-frame motion.
+            StartCoroutine("moveToMouse");
+        }
+    }
+
+    public void OnMouseUp() {
+        isDrag = false;
+        this.StopAllCoroutines();
+        // Flattens back onto the start depth in case the controller moved the ion off its plane.
+        this.transform.position = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
+    }
+
+	void OnCollisionEnter(Collision other){ 
+		if(!isDrag){
+			// Only return if you didn't run into a charged particle.
+			if(other.gameObject.GetComponent<ChargedParticle>() == null)
+			{
+				this.StopAllCoroutines();
+				isDrag = false;
+				StartCoroutine("returnToStart");
+			}
+			else {
+				// Two charged particles colliding both reset instead of returning, so neither one
+				// drifts back alone.
+				other.gameObject.BroadcastMessage("ResetPosition");
+				this.BroadcastMessage("ResetPosition");
+			}
+		}
+	}
+}

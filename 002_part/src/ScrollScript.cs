@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class ScrollScript : MonoBehaviour {
+
+    private Material m;
+    public float paralax = 4;
+    public float speed = 1;
+	// Use this for initialization
+	void Start () {
+        Renderer rend = GetComponent<Renderer>();
+        m = rend.material;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+        // Scrolls left by speed/paralax texture widths per second. Speed 1 with paralax 4 gives
+        // 0.25.
+        m.mainTextureOffset -= new Vector2(speed * Time.smoothDeltaTime/paralax, 0);
+        if (m.mainTextureOffset.x < 1)
+        {
+            m.mainTextureOffset += new Vector2(-1, 0);
+        }
+	}
+
+    public void GetTextureOffset()
+    {
+
+    }
+
+
+}
