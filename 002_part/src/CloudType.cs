@@ -1,0 +1,8 @@
+/// <summary>
+/// Shape tested by ParticleCloud.IsInCloud.
+/// </summary>
+public enum CloudType
+{
+	Sphere,
+	Rectangle
+}
