@@ -393,7 +393,7 @@ public class Game : MonoBehaviour
             {
                 //before moving the section we Log
                 if (WELVEVELData.instance != null)
-                    WELVEVELData.instance.Log(instance.userID, "ResearcherPreviousSection");
+                    WELVEVELData.instance.Log(instance.userID, "ResearcherPreviousSection", string.Empty);
                 
                 // Data is written to CSV before the move, so events logged so far are saved even
                 // if the section change is refused.
@@ -406,7 +406,7 @@ public class Game : MonoBehaviour
             {
                 //before moving the section we Log
                 if (WELVEVELData.instance != null)
-                    WELVEVELData.instance.Log(instance.userID, "ResearcherNextSection");
+                    WELVEVELData.instance.Log(instance.userID, "ResearcherNextSection", string.Empty);
 
                 WELVEVELData.instance.SaveAllDataToCSV();
            
@@ -421,7 +421,7 @@ public class Game : MonoBehaviour
 
                 //before moving the section we Log
                 if (WELVEVELData.instance != null)
-                    WELVEVELData.instance.Log(instance.userID, "NewSession");
+                    WELVEVELData.instance.Log(instance.userID, "NewSession", string.Empty);
 
                 // restart game
                 Application.LoadLevel(Application.loadedLevel);
@@ -434,7 +434,7 @@ public class Game : MonoBehaviour
                 // restart section
                  
                     if (WELVEVELData.instance != null)
-                        WELVEVELData.instance.Log(instance.userID, "RestartSection");
+                        WELVEVELData.instance.Log(instance.userID, "RestartSection", string.Empty);
                 
                     // Goes through LoadSectionNum, so the restart is ignored while a load is
                     // running or if the section does not match the condition.
@@ -447,7 +447,7 @@ public class Game : MonoBehaviour
             {
                 
                     if (WELVEVELData.instance != null)
-                        WELVEVELData.instance.Log(instance.userID, "ResearcherQuit");
+                        WELVEVELData.instance.Log(instance.userID, "ResearcherQuit", string.Empty);
 
                     StopAllCoroutines();
                     Application.Quit();
@@ -527,7 +527,7 @@ public class Game : MonoBehaviour
         // timeToShowFader seconds.
         yield return new WaitForSeconds(instance.options.delayTimes.timeToShowFader);
 
-        for (int i = 0; i < levels.Length-1; i++)
+        for (int i = 0; i < levels.Length; i++)
         {
             Level l = levels[i];
             l.gameObject.SetActive(false);

@@ -155,7 +155,22 @@ public class LL_Dragon : MonoBehaviour{
 		yield return null;
 	}
 	
+	/// <summary>
+	/// Puts every part back where Awake recorded it, then plays one explosion clip at random; the
+	/// clips' events hide the parts they blow off.
+	/// </summary>
 	public void PlayExplosionAnimation()
 	{
+		for(int i=0; i<partsCollection.Length; i++){
+			for(int j=0; j<partsCollection[i].parts.Length; j++){
+				partsCollection[i].parts[j].gameObject.SetActive(true);
+				partsCollection[i].parts[j].position = partsCollection[i].startLocations[j];
+				partsCollection[i].parts[j].rotation = partsCollection[i].startRotations[j];
+				partsCollection[i].parts[j].localScale = partsCollection[i].startScales[j];
+			}
+		}
+		
+		AnimationClip clip = explodeAnimations[UnityEngine.Random.Range(0, explodeAnimations.Length)];
+		graphics.GetComponent<Animation>().Play(clip.name);
 	}
 }

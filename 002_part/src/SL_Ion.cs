@@ -29,9 +29,13 @@ public class SL_Ion : MonoBehaviour {
 		}
 	}
 
-	// Use this for initialization
+	// An ion with no universe yet joins the SL_Universe on its parent.
 	void Start () {
-		
+		if (universe == null) {
+			SL_Universe u = transform.parent.gameObject.GetComponent<SL_Universe>();
+			if (u != null)
+				Universe = u;
+		}
 	}
 
 	void OnDestroy() {

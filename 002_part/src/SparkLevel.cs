@@ -171,7 +171,7 @@ public class SparkLevel : Level {
         {
             if (WELVEVELData.instance != null)
             {
-                WELVEVELData.instance.Log(Game.instance.userID, "SL_ResearcherAddScuff");
+                WELVEVELData.instance.Log(Game.instance.userID, "SL_ResearcherAddScuff", string.Empty);
             }
             if (Game.instance.acceptInputs)
             {
@@ -754,7 +754,7 @@ public class SparkLevel : Level {
     {
         if (WELVEVELData.instance != null)
         {
-            WELVEVELData.instance.Log(Game.instance.userID, "SL_LevelComplete");
+            WELVEVELData.instance.Log(Game.instance.userID, "SL_LevelComplete", string.Empty);
         }
         Game.instance.acceptInputs = false;
         yield return new WaitForSeconds(Game.instance.options.delayTimes.delayBetweenQuestions);
@@ -774,7 +774,7 @@ public class SparkLevel : Level {
 
         if (WELVEVELData.instance != null)
         {
-            WELVEVELData.instance.Log(Game.instance.userID, "SL_HelpStart");
+            WELVEVELData.instance.Log(Game.instance.userID, "SL_HelpStart", string.Empty);
         }
 
         Game.instance.acceptInputs = false;
@@ -872,7 +872,7 @@ public class SparkLevel : Level {
 
         if (WELVEVELData.instance != null)
         {
-            WELVEVELData.instance.Log(Game.instance.userID, "SL_HelpEnd");
+            WELVEVELData.instance.Log(Game.instance.userID, "SL_HelpEnd", string.Empty);
         }
         specialCursor.SetActive(true);
         yield return null;

@@ -163,9 +163,9 @@ public class WELVEVELData : MonoBehaviour {
 			line += System.Environment.NewLine;
 		}
 
-		// Appends the whole list; myLogs is never cleared, so a second call writes every earlier
-		// entry again.
+		// Appends the entries logged since the last save, then clears them so none is written twice.
 		File.AppendAllText(Application.dataPath + "/logs/" + sessionID + ".csv", line);
+		myLogs.Clear();
 		return true;
     }
     public bool Log(string userName, string eventName, string eventData)

@@ -450,7 +450,7 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
             cursors[i].GetComponent<WELVEVELCursor>().cursorState = WELVEVELCursor.CursorState.Closed;
             cursors[i].GetComponent<WELVEVELCursor>().SetTransition(1f);
         }
-        else if (users[i].position.x >= Camera.main.rect.x && users[i].position.y >= Camera.main.rect.y && users[i].position.x <= Camera.main.rect.width && users[i].position.y <= Camera.main.rect.height)
+        else if (users[i].position.x >= Camera.main.pixelRect.x && users[i].position.y >= Camera.main.pixelRect.y && users[i].position.x <= Camera.main.pixelRect.width && users[i].position.y <= Camera.main.pixelRect.height)
         {
             if (Physics.Raycast(Camera.main.ScreenPointToRay(users[i].position), out hit, Mathf.Infinity))
             {
@@ -632,7 +632,7 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
             {
                 // Hand heights are compared in hip-relative space, so where the visitor stands
                 // does not affect which hand is picked.
-                if (users[userId].localSkeleton.RightHand.y >= users[userId].localSkeleton.LeftHand.y && users[userId].mainHand != KinectUser.Hand.Right)
+                if (users[userId].localSkeleton.RightHand.y >= users[userId].localSkeleton.LeftHand.y)
                 {
                     currentHand = KinectUser.Hand.Right;
                 }
