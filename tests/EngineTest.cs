@@ -74,6 +74,7 @@ public abstract class EngineTest : IDisposable
             Key(KeyCode.PageDown);
         }
         Assert.False(cards.activeSelf);
+        Engine.Run(0.1f);
     }
 
     protected static GameObject Obj(string path) => GameObject.Find(path);

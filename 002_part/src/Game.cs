@@ -502,7 +502,7 @@ public class Game : MonoBehaviour
 
     /// <summary>
     /// sectionToLoad must be a valid index into levels. changingSections stays true from the first
-    /// line until the level has been reset.
+    /// line until the level is about to be reset, so a level's Reset can move on to another section.
     /// </summary>
     public IEnumerator LoadSection(int sectionToLoad)
     {
@@ -542,8 +542,8 @@ public class Game : MonoBehaviour
         Camera.main.transform.position = sectionLevel.transform.position + cameraOffset;
 
         // Level.Reset clears objectsToBeDeleted again and logs LevelReset.
-        sectionLevel.Reset();
         changingSections = false;
+        sectionLevel.Reset();
     }
 
     private void UpdateLevelText()

@@ -632,7 +632,7 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
             {
                 // Hand heights are compared in hip-relative space, so where the visitor stands
                 // does not affect which hand is picked.
-                if (users[userId].localSkeleton.RightHand.y >= users[userId].localSkeleton.LeftHand.y)
+                if (users[userId].localSkeleton.RightHand.y >= users[userId].localSkeleton.LeftHand.y && users[userId].mainHand != KinectUser.Hand.Right)
                 {
                     currentHand = KinectUser.Hand.Right;
                 }
