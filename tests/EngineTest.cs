@@ -16,6 +16,7 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         Engine.Reset();
+        LightningLevel.bPush = false;
         Directory.CreateDirectory(DataPath);
         Engine.DataPath = DataPath;
     }

@@ -468,6 +468,8 @@ public class LightningLevel : DragonLevel {
 		yield return StartCoroutine ("ShowHelp");
 		yield return StartCoroutine ("CountDown");
 		
+		// ShowHelp turns input back on; the simulation, not the user, drives the cloud.
+		Game.instance.acceptInputs = false;
 		isRunning = true;
 		
 		if (WELVEVELData.instance != null)
