@@ -80,6 +80,9 @@ public abstract class EngineTest : IDisposable
 
     protected static GameObject Obj(string path) => GameObject.Find(path);
 
+    protected static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
+        Assert.True((expected - actual).magnitude < tolerance, "expected " + expected.ToString("F3") + " but was " + actual.ToString("F3"));
+
     /// <summary>Saves the research log and gives the CSV's lines, split into fields.</summary>
     protected string[][] SavedLog(string session = "T1")
     {

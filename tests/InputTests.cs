@@ -14,9 +14,6 @@ public class MessageLog : MonoBehaviour
 
 public class InputTests : EngineTest
 {
-    static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
-        Assert.True((expected - actual).magnitude < tolerance, "expected " + expected.ToString("F3") + " but was " + actual.ToString("F3"));
-
     static void AssertBox(float x, float y, Rect box)
     {
         Assert.Equal(new[] { x, y, 0.75f, 0.625f }, new[] { box.x, box.y, box.width, box.height }, (a, b) => System.Math.Abs(a - b) < 1e-4f);

@@ -136,4 +136,284 @@ public class LightningLevelTests : EngineTest
         Engine.Run(0.1f);
         Assert.Contains("LL_WorkedExampleEnd", Events());
     }
+
+    [Fact]
+    public void SpacePausesAndPlaysAndFunctionKeysToggleTreeLines()
+    {
+        LoadGameA();
+        LightningLevel level = RunningLevel();
+        Text label = level._PauseButton.transform.GetChild(0).GetComponent<Text>();
+        Key(KeyCode.Space);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("P L A Y", label.text);
+        Assert.True(level._PauseBackground.activeSelf);
+        string timer = level.countDown.text;
+        Engine.Run(1f);
+        Assert.Equal(timer, level.countDown.text);
+        Key(KeyCode.Space);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal("P A U S E", label.text);
+
+        Key(KeyCode.F5);
+        Key(KeyCode.F8);
+        Key(KeyCode.F6);
+        Key(KeyCode.F6);
+        Assert.Equal(new[] { true, false, false, true }, level.arrTreeLevels);
+
+        level.ToggleHelp();
+        Assert.True(level.interactiveHelpCards.activeSelf);
+        Assert.False(Game.instance.acceptInputs);
+        level.ToggleHelp();
+        Assert.False(level.interactiveHelpCards.activeSelf);
+        Assert.True(Game.instance.acceptInputs);
+    }
+
+    [Fact]
+    public void WinningOrLosingTheLevelMovesOnAfterItsFeedback()
+    {
+        LoadGameA();
+        LightningLevel level = Section<LightningLevel>(1);
+        level.StartCoroutine("DoWinGame");
+        Assert.False(level._PauseButton.activeSelf);
+        Assert.True(Game.instance.stageCompleteAnimation.isPlaying);
+        Engine.Run(3.6f);
+        Assert.Equal(2, Game.instance.currentSection);
+        Assert.Equal(new[] { "LL_Attempts", "LL_HitRate", "LL_LevelComplete" }, Events().Where(e => e.StartsWith("LL_") && !e.StartsWith("LL_Help")));
+
+        Game.instance.LoadSectionNum(1);
+        Engine.Run(0.6f);
+        level.StartCoroutine("LoseGame");
+        Assert.Equal("failure", Obj("One shot audio").GetComponent<AudioSource>().clip.name);
+        Engine.Run(2.7f);
+        Assert.Equal(1, Game.instance.currentSection);
+        Engine.Run(0.2f);
+        Assert.Equal(2, Game.instance.currentSection);
+    }
+
+    [Fact]
+    public void BirdsFlyInFromTheLeftAndASparkOnOneCountsABirdHit()
+    {
+        PlayerPrefs.SetInt("usebirds", 1);
+        PlayerPrefs.SetFloat("birdSpeed", 25);
+        PlayerPrefs.SetFloat("timeBetweenBirds", 2);
+        LoadGameA();
+        LightningLevel level = RunningLevel();
+        BirdScript bird = level.GetComponentsInChildren<BirdScript>().Single();
+        Assert.Equal(25f, bird.fSpeed);
+        Assert.InRange(bird.transform.position.x, -200f, -195f);
+        Assert.InRange(bird.transform.position.y, -20f, 61f);
+        float x = bird.transform.position.x;
+        Engine.Run(1f);
+        Assert.Equal(x + 25, bird.transform.position.x, 1);
+        Assert.Contains(bird.GetComponentInChildren<SL_Ion>(), level.universe.particles.Cast<SL_Ion>());
+
+        level.dragon.sparkTarget.numberOfPositives = 0;
+        level.cloudChargePoint.numberOfNegatives = 100;
+        Engine.MouseTo(0, 900);
+        for (int i = 0; i < 100 && bird; i++) Engine.Frame();
+        Assert.False(bird);
+        Assert.Equal(-1, level.score.iCurrentScore);
+        Engine.Run(1.1f);
+        Assert.NotEmpty(level.GetComponentsInChildren<BirdScript>());
+        level.GetComponent<BirdSpawner>().ClearBirds();
+        Engine.Frame();
+        Assert.Empty(level.GetComponentsInChildren<BirdScript>());
+    }
+
+    [Fact]
+    public void BackgroundSectionsScrollAndWrapWithFreshTrees()
+    {
+        PlayerPrefs.SetFloat("movingSpeedMul", 20);
+        PlayerPrefs.SetInt("treeline0", 1);
+        LoadGameA();
+        LightningLevel level = RunningLevel();
+        LL_MovingObject moving = level.background.GetComponent<LL_MovingObject>();
+        Assert.Equal(200f, moving.scrollRate);
+        Transform first = moving.sections[0].section, second = moving.sections[1].section;
+        Transform tree = second.Find("Holder1").GetChild(0);
+        float x = first.position.x;
+        Engine.Run(0.2f);
+        Assert.Equal(x + 40, first.position.x, 1);
+        for (int i = 0; i < 100 && second.position.x > first.position.x; i++) Engine.Frame();
+        Assert.Equal(first.position.x - 200, second.position.x, 1);
+        Assert.NotSame(tree, second.Find("Holder1").GetChild(0));
+        Assert.False(tree);
+        Assert.Equal(100f, moving.sections[2].section.position.x);
+    }
+
+    [Fact]
+    public void DragonFollowsTheRightHandOnlyInsideTheCongruencyZone()
+    {
+        LoadGameA();
+        LightningLevel level = RunningLevel();
+        InteractionManager hands = InteractionManager.Instance;
+        hands.interactionInited = true;
+        hands.rightHandState = KinectInterop.HandState.Open;
+        hands.rightHandScreenPos = new Vector3(0.25f, 0.75f, 0);
+        LL_ControllableDragon dragon = (LL_ControllableDragon)level.dragon;
+        MoveDragon move = dragon.GetComponent<MoveDragon>();
+        Engine.Run(0.5f);
+        Assert.False(move.bIsCongruent);
+        Assert.True(move.tCongruency.GetComponent<Renderer>().enabled);
+        Assert.True(move.tHand.gameObject.activeSelf);
+        Assert.Equal(level.dragonStartPosition, dragon.transform.position);
+
+        hands.rightHandScreenPos = new Vector3(0.75f, 0.75f, 0);
+        Engine.Run(1f);
+        Assert.True(move.bIsCongruent);
+        Assert.False(move.tHand.gameObject.activeSelf);
+        AssertNear(new Vector3(-70, 45, 100), dragon.transform.position);
+    }
+
+    [Fact]
+    public void WindPushesTheDragonAboveTheTreelineAndEasesBelowIt()
+    {
+        PlayerPrefs.SetInt("usewind", 1);
+        LoadGameA();
+        LightningLevel level = RunningLevel();
+        LL_ControllableDragon dragon = (LL_ControllableDragon)level.dragon;
+        dragon.vCurrentPosition = new Vector3(-70, 45, 100);
+        dragon.vWindOffset = Vector3.zero;
+        Engine.Run(1f);
+        Assert.InRange(dragon.vWindOffset.x, 4.8f, 5.2f);
+        Engine.Run(2f);
+        Assert.Equal(10f, dragon.vWindOffset.x);
+        dragon.vCurrentPosition = new Vector3(-70, 0, 100);
+        Engine.Run(1f);
+        Assert.InRange(dragon.vWindOffset.x, 4.8f, 5.2f);
+        Engine.Run(1.5f);
+        Assert.Equal(Vector3.zero, dragon.vWindOffset);
+    }
+
+    [Fact]
+    public void DragonInputFromMouseArrowsAndPushDepth()
+    {
+        LightningLevel.bPush = true;
+        LightningLevel.vPush = new Vector2(1, 2);
+        LoadGameA();
+        LightningLevel level = RunningLevel();
+        MoveDragonPush push = level.dragon.GetComponent<MoveDragonPush>();
+        Assert.False(push.bIsCalibrating);
+        KinectManager.Instance.sensorOpen = true;
+        KinectManager.Instance.SetJointPosition(3, KinectInterop.JointType.HandRight, new Vector3(0, 0, 1.25f));
+        Engine.Frame();
+        Assert.Equal(new Vector3(0.75f, 0.75f, 0), push.GetPosition());
+
+        MoveDragon move = level.dragon.gameObject.AddComponent<MoveDragon>();
+        move.tHand = push.tHand;
+        move.tCongruency = level.transform.Find("Congruency/Move");
+        move.dragon = (LL_ControllableDragon)level.dragon;
+        Engine.Frame();
+        Assert.Equal(new Vector3(1, 1, 10), move.GetPosition());
+        Key(KeyCode.UpArrow);
+        Assert.Equal(1.2f, move.GetPosition().x, 4);
+        move.bUseMouse = true;
+        Engine.MouseTo(480, 270);
+        Engine.Frame();
+        Assert.Equal(new Vector3(0.25f, 0.25f, 10), move.GetPosition());
+    }
+
+    [Fact]
+    public void UncontrolledDragonFloatsBetweenItsLocations()
+    {
+        LoadGameA();
+        LightningLevel level = RunningLevel();
+        LL_Dragon dragon = level.dragon;
+        ((LL_ControllableDragon)dragon).isMovementControlled = false;
+        dragon.secondsBetweenLocationChanges = 0.5f;
+        Engine.Run(2.5f);
+        AssertNear(level.dragonStartPosition + new Vector3(0, 8, 0), dragon.transform.position);
+        Assert.Equal(2, dragon.currentLocation);
+        Engine.Run(1.5f);
+        AssertNear(level.dragonStartPosition + new Vector3(0, -8, 0), dragon.transform.position);
+    }
+
+    [Fact]
+    public void CalibrationRunsItsHelpThenCalibratesThePushAndMovesOnWhenTheLeftHandIsRaised()
+    {
+        LoadGameA();
+        StartGame();
+        CalibrationLevelPush level = (CalibrationLevelPush)Game.instance.levels[0];
+        Assert.True(level.uiTrackingHolder.activeSelf);
+        Assert.Equal(1, level.transform.Find("Universe").GetComponent<SL_Universe>().Count());
+        MoveDragonPush push = level.Dragon.GetComponent<MoveDragonPush>();
+        Assert.Equal(new Vector2(10000, -10000), push.GetValues());
+        PageThroughHelp(level.interactiveHelpCards);
+        Assert.True(level.isRunning);
+        Engine.MouseTo(PixelFor(-100), 900);
+        Engine.Run(1.1f);
+        AssertNear(new Vector3(-100, 70, 200), level.cloud.position);
+        Assert.Equal(-1, level.cloudChargePoint.charge);
+
+        KinectManager kinect = KinectManager.Instance;
+        kinect.sensorOpen = true;
+        kinect.SetJointPosition(1, KinectInterop.JointType.HandRight, new Vector3(0, 0, 1.5f));
+        Engine.Frame();
+        kinect.SetJointPosition(1, KinectInterop.JointType.HandRight, new Vector3(0, 0, 2.5f));
+        Engine.Run(0.1f);
+        Assert.Equal(new Vector2(1.5f, 2.5f), LightningLevel.vPush);
+        Assert.True(LightningLevel.bPush);
+
+        InteractionManager.Instance.leftHandScreenPos = new Vector3(0.5f, 0.96f, 0);
+        Engine.Frame();
+        WELVEVELInput input = WELVEVELInput.instance;
+        Assert.False(input.mouseMode);
+        Assert.True(input.bUseStaticHand);
+        Assert.Equal(WELVEVELInput.KinectUser.Hand.Left, input.currentHand);
+        Assert.Equal(1, Game.instance.currentSection);
+    }
+
+    [Fact]
+    public void CalibrationTreeHitStripsTheTreesNegatives()
+    {
+        LoadGameA();
+        StartGame();
+        CalibrationLevelPush level = (CalibrationLevelPush)Game.instance.levels[0];
+        PageThroughHelp(level.interactiveHelpCards);
+        SL_Ion tree = level.transform.Find("Background/ShockableObject").GetComponentInChildren<SL_Ion>();
+        Engine.MouseTo(PixelFor(-60), 900);
+        Engine.Frame();
+        level.cloudChargePoint.numberOfNegatives = 20;
+        Engine.Frame();
+        Assert.Equal(3, tree.charge);
+        Assert.Equal(0, level.cloudChargePoint.charge);
+        Assert.NotNull(Obj("Spark(Clone)"));
+    }
+
+    [Fact]
+    public void EndScreensStoreTheNextLevelsSettingsAndReloadTheSection()
+    {
+        LoadGameA();
+        LightningLevel level = Section<LightningLevel>(1);
+        Game game = Game.instance;
+        QuestionScreen screen = level.tEndScreen.GetComponent<QuestionScreen>();
+        screen.gameObject.SetActive(true);
+        Assert.True(WELVEVELInput.instance.mouseMode);
+        Assert.Contains("LL_QuestionStart", Events());
+        screen.UpdateScore(7);
+        Assert.Equal("7", screen.txtScore.text);
+        Obj("UI/EndScreen").SendMessage("Continue");
+        Assert.False(screen.gameObject.activeSelf);
+        Assert.True(screen.screens[1].gameObject.activeSelf);
+
+        FollowScreen follow = screen.followUpScreen.GetComponent<FollowScreen>();
+        follow.Continue();
+        Assert.False(follow.gameObject.activeSelf);
+        Assert.False(WELVEVELInput.instance.mouseMode);
+        Assert.Equal(0.8f, PlayerPrefs.GetFloat("movingSpeedMul"));
+        Assert.Equal(0, PlayerPrefs.GetInt("treeline3"));
+        Engine.Run(0.6f);
+        Assert.Equal("Mode A - Level 2", Obj("UI/txtCurrentLevel").GetComponent<Text>().text);
+        Assert.Equal(0.8f, level.movingSpeedMul);
+
+        follow.gameObject.SetActive(true);
+        follow.Continue();
+        Assert.Equal("Level 3", game.CURRENTLEVEL);
+        Assert.Equal(1, PlayerPrefs.GetInt("treeline3"));
+        Engine.Run(0.6f);
+        follow.gameObject.SetActive(true);
+        follow.Continue();
+        Engine.Frame();
+        Assert.False(game);
+    }
 }
