@@ -52,7 +52,6 @@ public class SL_DragIon : MonoBehaviour
 
 	IEnumerator returnToStart(){
 		isDrag = false;
-		this.StopAllCoroutines ();
 
 		// Steps toward the start each frame until within about 0.32 units, then snaps exactly onto
 		// it.

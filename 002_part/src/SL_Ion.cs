@@ -25,7 +25,7 @@ public class SL_Ion : MonoBehaviour {
 			if (oldUniverse != null)
 				oldUniverse.RemoveParticle(this);
 			if (value != null)
-				universe.AddParticle (this);
+				value.AddParticle (this);
 		}
 	}
 
