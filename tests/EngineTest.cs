@@ -21,10 +21,13 @@ public abstract class EngineTest : IDisposable
         Engine.DataPath = DataPath;
     }
 
+    /// <summary>A script that threw from an engine call fails the test.</summary>
     public void Dispose()
     {
+        string[] errors = Engine.Errors.ToArray();
         Engine.Reset();
         Directory.Delete(DataPath, true);
+        Assert.Empty(errors);
     }
 
     /// <summary>Loads the example's GameA scene with the session set, as a run would.</summary>

@@ -416,4 +416,27 @@ public class LightningLevelTests : EngineTest
         Engine.Frame();
         Assert.False(game);
     }
+
+    [Fact]
+    public void TreesGrowOnlyOnEnabledLinesAndTheTimerReadsMinutesSecondsHundredths()
+    {
+        PlayerPrefs.SetInt("treeline1", 1);
+        LoadGameA();
+        LightningLevel level = Section<LightningLevel>(1);
+        LL_ShockableObjectHolder[] holders = level.background.GetComponentsInChildren<LL_ShockableObjectHolder>(true);
+        Assert.Equal(-1, holders[0].iCurrentLevel);
+        Assert.Equal(0, holders[0].transform.childCount);
+        Assert.Equal(1, holders[1].iCurrentLevel);
+        float scale = holders[1].transform.localScale.x;
+        level.ResetTrees(holders[1].transform.parent);
+        Assert.Equal(scale * 0.8f, holders[1].transform.localScale.x, 4);
+        Assert.Equal(1, holders[1].transform.childCount);
+
+        level.secondsRemaining = 65.5f;
+        level.UpdateTimer();
+        Assert.Equal("01:05:50", level.countDown.text);
+        level.secondsRemaining = 0f;
+        level.UpdateTimer();
+        Assert.Equal("00:00:00", level.countDown.text);
+    }
 }

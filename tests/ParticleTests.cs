@@ -168,7 +168,7 @@ public class ParticleTests : EngineTest
     [Fact]
     public void DraggedIonReturnsToItsStartAfterBumpingIntoSomething()
     {
-        BareGame();
+        BareGame().acceptInputs = false;
         GameObject go = new GameObject("Ion");
         go.transform.position = new Vector3(0, 0, 5);
         go.AddComponent<CharacterController>();
