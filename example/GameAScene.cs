@@ -90,15 +90,9 @@ public static class GameAScene
 
     static CalibrationLevelPush Calibration(GameObject gameRoot, GameObject trackingUI, GameObject pauseButton, GameObject pauseBackground, GameObject spark)
     {
-        GameObject go = Obj("CalibrationLevel", gameRoot, CalibrationAt, false);
-        CalibrationLevelPush level = go.AddComponent<CalibrationLevelPush>();
-        level.conditions = new[] { ResearchCondition.All };
+        CalibrationLevelPush level = CloudLevel<CalibrationLevelPush>("CalibrationLevel", gameRoot, CalibrationAt, pauseButton, pauseBackground);
+        GameObject go = level.gameObject;
         level.uiTrackingHolder = trackingUI;
-        level._PauseButton = pauseButton;
-        level._PauseBackground = pauseBackground;
-        level.interactiveHelpCards = Cards(go, 3);
-        level.ChargeSeparationChargesPerSecond = 1f;
-        Cloud(level, go, CalibrationAt + new Vector3(0, 40, 0));
 
         GameObject tree = Obj("ShockableObject", Obj("Background", go), CalibrationAt + new Vector3(30, 10, 0));
         Tree(tree, 3);
@@ -117,20 +111,14 @@ public static class GameAScene
 
     static LightningLevel Lightning(GameObject gameRoot, GameObject ui, GameObject lightningUI, GameObject pauseButton, GameObject pauseBackground, GameObject prefabs, GameObject spark)
     {
-        GameObject go = Obj("LightningScene", gameRoot, LightningAt, false);
-        LightningLevel level = go.AddComponent<LightningLevel>();
-        level.conditions = new[] { ResearchCondition.All };
+        LightningLevel level = CloudLevel<LightningLevel>("LightningScene", gameRoot, LightningAt, pauseButton, pauseBackground);
+        GameObject go = level.gameObject;
         level.uiGameHolder = lightningUI;
-        level._PauseButton = pauseButton;
-        level._PauseBackground = pauseBackground;
-        level.interactiveHelpCards = Cards(go, 3);
-        level.ChargeSeparationChargesPerSecond = 1f;
         level.dragonStartPosition = LightningAt + new Vector3(20, -5, 0);
         level.countDown = Obj("Timer", lightningUI).AddComponent<TextMesh>();
         level.score = Obj("Score", lightningUI).AddComponent<UpdateScore>();
         level.score.gameObject.AddComponent<Text>();
         level.bargraph = BarGraph(lightningUI);
-        Cloud(level, go, LightningAt + new Vector3(0, 40, 0));
 
         level.universe = Obj("Universe", go).AddComponent<SL_Universe>();
         SparkMaker(go, level.universe, level.cloudChargePoint, spark, 498.5f);
@@ -290,6 +278,20 @@ public static class GameAScene
         spark.lightningBall = ball.AddComponent<LightningBall>();
         Anim(Obj("Burst", ball), Clip("LightningBurst", 0.5f));
         return go;
+    }
+
+    /// <summary>A level of cloud and charge: its conditions, pause controls, three help cards and a cloud.</summary>
+    static T CloudLevel<T>(string name, GameObject gameRoot, Vector3 at, GameObject pauseButton, GameObject pauseBackground) where T : DragonLevel
+    {
+        GameObject go = Obj(name, gameRoot, at, false);
+        T level = go.AddComponent<T>();
+        level.conditions = new[] { ResearchCondition.All };
+        level._PauseButton = pauseButton;
+        level._PauseBackground = pauseBackground;
+        level.interactiveHelpCards = Cards(go, 3);
+        level.ChargeSeparationChargesPerSecond = 1f;
+        Cloud(level, go, at + new Vector3(0, 40, 0));
+        return level;
     }
 
     /// <summary>A cloud with its charge point and the charge counter the level's animations drive.</summary>

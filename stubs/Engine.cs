@@ -467,7 +467,7 @@ namespace StandIn
                 {
                     for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                         foreach (FieldInfo f in t.GetFields(Declared))
-                            if ((f.Attributes & FieldAttributes.NotSerialized) == 0) f.SetValue(pair.Value, Copy(f.GetValue(c), map));
+                            if (!f.IsDefined(typeof(NonSerializedAttribute), false)) f.SetValue(pair.Value, Copy(f.GetValue(c), map));
                     if (c is Behaviour b) ((Behaviour)pair.Value).isEnabled = b.isEnabled;
                 }
             if (position.HasValue) root.transform.position = position.Value;

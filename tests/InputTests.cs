@@ -39,6 +39,17 @@ public class InputTests : EngineTest
         return joints;
     }
 
+    /// <summary>A first-generation sensor tracking player 0 in this pose, with mouse mode off.</summary>
+    static void TrackWithKinectV1(Vector3[] joints)
+    {
+        GameObject kinect = Obj("Kinect");
+        kinect.GetComponent<DeviceOrEmulator>().sensor = kinect.AddComponent<KinectSensor>();
+        SkeletonWrapper skeletons = kinect.GetComponent<SkeletonWrapper>();
+        skeletons.trackedPlayers[0] = 0;
+        for (int j = 0; j < 20; j++) skeletons.bonePos[0, j] = joints[j];
+        WELVEVELInput.instance.mouseMode = false;
+    }
+
     /// <summary>A receiver where the camera looks through the given screen point.</summary>
     static MessageLog TargetAt(Vector3 screenPoint)
     {
@@ -107,14 +118,8 @@ public class InputTests : EngineTest
     public void KinectV1SkeletonDrivesTheCursorAndPageKeysClick()
     {
         LoadGameA();
-        GameObject kinect = Obj("Kinect");
-        kinect.GetComponent<DeviceOrEmulator>().sensor = kinect.AddComponent<KinectSensor>();
-        SkeletonWrapper skeletons = kinect.GetComponent<SkeletonWrapper>();
-        skeletons.trackedPlayers[0] = 0;
-        Vector3[] joints = Pose(new Vector3(1, 0.5f, 0));
-        for (int j = 0; j < 20; j++) skeletons.bonePos[0, j] = joints[j];
+        TrackWithKinectV1(Pose(new Vector3(1, 0.5f, 0)));
         WELVEVELInput input = WELVEVELInput.instance;
-        input.mouseMode = false;
         StartGame();
 
         WELVEVELInput.KinectUser user = input.users[0];
@@ -205,14 +210,9 @@ public class InputTests : EngineTest
     public void PageKeysOnTheScreenEdgeNeitherClickNorHover()
     {
         LoadGameA();
-        GameObject kinect = Obj("Kinect");
-        kinect.GetComponent<DeviceOrEmulator>().sensor = kinect.AddComponent<KinectSensor>();
-        SkeletonWrapper skeletons = kinect.GetComponent<SkeletonWrapper>();
-        skeletons.trackedPlayers[0] = 0;
         Vector3[] joints = Pose(Vector3.zero);
         joints[11] = new Vector3(2, 0.6f, 2);
-        for (int j = 0; j < 20; j++) skeletons.bonePos[0, j] = joints[j];
-        WELVEVELInput.instance.mouseMode = false;
+        TrackWithKinectV1(joints);
         StartGame();
         Assert.Equal(1920f, WELVEVELInput.instance.users[0].position.x);
         Engine.Press(KeyCode.PageUp);
