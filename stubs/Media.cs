@@ -187,7 +187,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public void SetInteger(string name, int value) => ints[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
-        public int GetInteger(string name) => ints.TryGetValue(name, out int v) ? v : 0;
 
         public void Play(string stateName, int layer, float normalizedTime)
         {

@@ -25,7 +25,6 @@ namespace UnityEngine
             }
         }
 
-        public Rect rect => new Rect(0f, 0f, 1f, 1f);
         public Rect pixelRect => new Rect(0f, 0f, Screen.width, Screen.height);
 
         static float HalfHeight(float distance) => distance * (float)Math.Tan(HalfFieldOfView * Math.PI / 180.0);

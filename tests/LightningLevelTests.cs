@@ -57,6 +57,8 @@ public class LightningLevelTests : EngineTest
         Assert.Equal(-2, level.cloudChargePoint.charge);
         Assert.Matches(@"^\.\d\d$", level.cloud.Find("Charge/Charge_float").GetComponent<TextMesh>().text);
         Assert.True(level.cloudAnimation.GetBool("isCharging"));
+        Assert.True(level.cloudAnimation.GetCurrentAnimatorStateInfo(0).IsName("Charge Separation"));
+        Assert.InRange(level.cloudAnimation.GetCurrentAnimatorStateInfo(0).normalizedTime, 0.35f, 0.5f);
         Assert.StartsWith("01:5", level.countDown.text);
 
         dragon.graphics.transform.GetChild(0).SendMessage("RemoveMe");
