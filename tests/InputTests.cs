@@ -39,6 +39,13 @@ public class InputTests : EngineTest
         return joints;
     }
 
+    /// <summary>The arm joints of this pose as a hip-relative skeleton.</summary>
+    static WELVEVELInput.Skeleton Arms(Vector3[] joints) => new WELVEVELInput.Skeleton
+    {
+        LeftShoulder = joints[4], LeftElbow = joints[5], LeftWrist = joints[6], LeftHand = joints[7],
+        RightShoulder = joints[8], RightElbow = joints[9], RightWrist = joints[10], RightHand = joints[11]
+    };
+
     /// <summary>A first-generation sensor tracking player 0 in this pose, with mouse mode off.</summary>
     static void TrackWithKinectV1(Vector3[] joints)
     {
@@ -178,12 +185,7 @@ public class InputTests : EngineTest
         Engine.Frame();
         WELVEVELInput input = WELVEVELInput.instance;
         WELVEVELInput.KinectUser user = input.users[0];
-        Vector3[] joints = Pose(Vector3.zero, false);
-        user.localSkeleton = new WELVEVELInput.Skeleton
-        {
-            LeftShoulder = joints[4], LeftElbow = joints[5], LeftWrist = joints[6], LeftHand = joints[7],
-            RightShoulder = joints[8], RightElbow = joints[9], RightWrist = joints[10], RightHand = joints[11]
-        };
+        user.localSkeleton = Arms(Pose(Vector3.zero, false));
         input.kinectOptions.kinectBoxOffset = new Vector2(0.1f, 0);
         Assert.True(input.SetMainHand(0));
         Assert.Equal(Hand.Left, user.mainHand);
@@ -207,16 +209,47 @@ public class InputTests : EngineTest
     }
 
     [Fact]
-    public void PageKeysOnTheScreenEdgeNeitherClickNorHover()
+    public void RaisedRightHandStaysTheMainHandAndAPlayerBackFromNoDataGetsASizedBox()
     {
         LoadGameA();
-        Vector3[] joints = Pose(Vector3.zero);
-        joints[11] = new Vector3(2, 0.6f, 2);
-        TrackWithKinectV1(joints);
+        Engine.Frame();
+        WELVEVELInput input = WELVEVELInput.instance;
+        WELVEVELInput.KinectUser user = input.users[0];
+        user.localSkeleton = Arms(Pose(Vector3.zero));
+        Assert.True(input.SetMainHand(0));
+        Assert.False(input.SetMainHand(0));
+        Assert.Equal(Hand.Right, user.mainHand);
+        AssertBox(-0.175f, 0.1875f, user.kinectBox);
+
+        user.localSkeleton = Arms(Pose(Vector3.zero, false));
+        input.SetMainHand(0);
+        user.localSkeleton = new WELVEVELInput.Skeleton();
+        input.SetMainHand(0);
+        Assert.Equal(0f, user.kinectBox.width);
+        user.localSkeleton = Arms(Pose(Vector3.zero));
+        Assert.True(input.SetMainHand(0));
+        AssertBox(-0.175f, 0.1875f, user.kinectBox);
+    }
+
+    [Fact]
+    public void PageKeysOnTheScreenEdgeNeitherClickNorHoverButARelease()
+    {
+        LoadGameA();
+        TrackWithKinectV1(Pose(Vector3.zero));
         StartGame();
-        Assert.Equal(1920f, WELVEVELInput.instance.users[0].position.x);
+        WELVEVELInput.KinectUser user = WELVEVELInput.instance.users[0];
         Engine.Press(KeyCode.PageUp);
         Engine.Frame();
-        Assert.False(WELVEVELInput.instance.users[0].click);
+        Assert.True(user.click);
+        Obj("Kinect").GetComponent<SkeletonWrapper>().bonePos[0, 11] = new Vector3(2, 0.6f, 2);
+        Engine.Frame();
+        Assert.Equal(1920f, user.position.x);
+        Engine.Release(KeyCode.PageUp);
+        Engine.Frame();
+        Assert.False(user.click || user.clickHold);
+        Assert.Equal(WELVEVELCursor.CursorState.Open, WELVEVELInput.instance.cursors[0].cursorState);
+        Engine.Press(KeyCode.PageUp);
+        Engine.Frame();
+        Assert.False(user.click);
     }
 }

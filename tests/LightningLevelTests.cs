@@ -300,6 +300,13 @@ public class LightningLevelTests : EngineTest
         KinectManager.Instance.SetJointPosition(3, KinectInterop.JointType.HandRight, new Vector3(0, 0, 1.25f));
         Engine.Frame();
         Assert.Equal(new Vector3(0.75f, 0.75f, 0), push.GetPosition());
+        InteractionManager.Instance.rightHandScreenPos = new Vector3(0.05f, 0.95f, 0);
+        Engine.Frame();
+        Assert.False(push.bIsCongruent);
+        InteractionManager.Instance.rightHandScreenPos = new Vector3(0.38f, 0.5f, 0);
+        Engine.Run(1f);
+        Assert.True(push.bIsCongruent);
+        AssertNear(new Vector3(-70, 45, 100), level.dragon.transform.position);
 
         MoveDragon move = level.dragon.gameObject.AddComponent<MoveDragon>();
         move.tHand = push.tHand;

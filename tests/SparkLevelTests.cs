@@ -143,6 +143,9 @@ public class SparkLevelTests : EngineTest
         Vector3 expected = Camera.main.ScreenToWorldPoint(new Vector3(orbX * (0.2f + 0.75f) / 1.9f, 0, 100));
         Assert.Equal(expected.x, level.hand.position.x, 2);
         Assert.Equal(input.users[0].worldPosition.y, level.hand.position.y, 3);
+        input.users[0].worldSkeleton.RightHand = new Vector3(1.5f, 1.3f, 2);
+        Engine.Frame();
+        Assert.Equal(level.orb.position.x, level.hand.position.x, 2);
     }
 
     [Fact]

@@ -146,9 +146,10 @@ public class MoveDragonPush : MoveDragon {
 		// Select an object 1000 in front of the camera and push in
 		bool returnValue = false;
 		
-		Vector3 vDragonWorldPos = Camera.main.ViewportToWorldPoint(InteractionManager.Instance.GetRightHandScreenPos ());
+		Vector3 vDragonWorldPos = InteractionManager.Instance.GetRightHandScreenPos ();
 
 		vDragonWorldPos.z = 10;
+		vDragonWorldPos = Camera.main.ViewportToWorldPoint(vDragonWorldPos);
 		tHand.transform.position = vDragonWorldPos;	// Always move the hand so we can check if it overlaps with the congruency
 		
 		Vector3 pos = tHand.transform.position;

@@ -290,7 +290,7 @@ public class SparkLevel : Level {
                         // Target rect runs from the screen's left edge to the orb's screen x, so
                         // the hand cannot be mapped past the orb.
                         Rect b = new Rect(0, 0, Camera.main.WorldToScreenPoint(orb.transform.position).x, Screen.height);
-                        Vector2 relativeTempPoint = WELVEVELInput.relativeRectPosition(temp, a, b);
+                        Vector2 relativeTempPoint = WELVEVELInput.relativeRectPosition(temp, a, b, true);
                         position = new Vector3(relativeTempPoint.x, relativeTempPoint.y, WELVEVELInput.instance.cursorOptions.cursorScreenPlane);
                         position = Camera.main.ScreenToWorldPoint(position);
                         position = new Vector3(position.x, WELVEVELInput.instance.users[0].worldPosition.y, WELVEVELInput.instance.cursorOptions.cursorScreenPlane);

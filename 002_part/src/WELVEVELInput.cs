@@ -419,16 +419,9 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
 
     private void ProcessClicks(int i)
     {
-        // Positions on or beyond a screen edge get no clicks or hovers, and that includes a key
-        // release.
-        if (users[i].position.x <= 0 || users[i].position.x >= Screen.width || users[i].position.y <= 0 || users[i].position.y >= Screen.height)
-        {
-            return;
-        }
-
         RaycastHit hit = new RaycastHit();
         // Release is handled before press, so if both land in one frame, the press state wins.
-        // Both page keys act as the same button.
+        // Both page keys act as the same button. A release counts on a screen edge too.
         if ((Input.GetKeyUp(KeyCode.PageUp) || Input.GetKeyUp(KeyCode.PageDown)))
         {
             users[i].click = false;
@@ -441,6 +434,11 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
             {
                 SendMouseUp(hit.collider.gameObject, i);
             }
+        }
+        // Positions on or beyond a screen edge get no presses or hovers.
+        if (users[i].position.x <= 0 || users[i].position.x >= Screen.width || users[i].position.y <= 0 || users[i].position.y >= Screen.height)
+        {
+            return;
         }
         if (Input.GetKeyDown(KeyCode.PageUp) || Input.GetKeyDown(KeyCode.PageDown))
         {
@@ -632,7 +630,7 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
             {
                 // Hand heights are compared in hip-relative space, so where the visitor stands
                 // does not affect which hand is picked.
-                if (users[userId].localSkeleton.RightHand.y >= users[userId].localSkeleton.LeftHand.y && users[userId].mainHand != KinectUser.Hand.Right)
+                if (users[userId].localSkeleton.RightHand.y >= users[userId].localSkeleton.LeftHand.y)
                 {
                     currentHand = KinectUser.Hand.Right;
                 }
@@ -642,9 +640,10 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
                 }
             }
 
-            // The box is rebuilt only when the main hand changes. On other frames it keeps its old
-            // size and position, even if the visitor moves.
-            if (currentHand == KinectUser.Hand.Right && users[userId].mainHand != KinectUser.Hand.Right)
+            // The box is rebuilt only when the main hand changes, or for the right hand while the
+            // box has no size (at first, and after frames without a player). On other frames it
+            // keeps its old size and position, even if the visitor moves.
+            if (currentHand == KinectUser.Hand.Right && (users[userId].mainHand != KinectUser.Hand.Right || users[userId].kinectBox.width == 0))
             {
                 users[userId].mainHand = KinectUser.Hand.Right;
                 CalculateUserVariables(userId);
