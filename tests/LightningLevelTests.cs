@@ -137,6 +137,11 @@ public class LightningLevelTests : EngineTest
         level.secondsRemaining = 0.01f;
         Engine.Run(0.1f);
         Assert.Contains("LL_WorkedExampleEnd", Events());
+
+        level.Reset();
+        PageThroughHelp(level.interactiveHelpCards);
+        Engine.Run(7.9f);
+        Assert.InRange(level.cloud.position.y, level.dragon.transform.position.y, level.dragon.transform.position.y + 1.5f);
     }
 
     [Fact]
@@ -155,6 +160,7 @@ public class LightningLevelTests : EngineTest
         Key(KeyCode.Space);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal("P A U S E", label.text);
+        Assert.False(level._PauseBackground.activeSelf);
 
         Key(KeyCode.F5);
         Key(KeyCode.F8);
@@ -373,6 +379,19 @@ public class LightningLevelTests : EngineTest
     }
 
     [Fact]
+    public void CalibrationResetLogsItAndRunsItsHelpOnce()
+    {
+        LoadGameA();
+        StartGame();
+        CalibrationLevelPush level = (CalibrationLevelPush)Game.instance.levels[0];
+        Ctrl(KeyCode.R);
+        PageThroughHelp(level.interactiveHelpCards);
+        string[][] log = SavedLog();
+        Assert.Equal(2, log.Count(f => f[3] == "LevelReset" && f[4] == "CalibrationLevel"));
+        Assert.Single(log, f => f[3] == "LL_HelpEnd");
+    }
+
+    [Fact]
     public void CalibrationTreeHitStripsTheTreesNegatives()
     {
         LoadGameA();
@@ -436,9 +455,8 @@ public class LightningLevelTests : EngineTest
         Assert.Equal(-1, holders[0].iCurrentLevel);
         Assert.Equal(0, holders[0].transform.childCount);
         Assert.Equal(1, holders[1].iCurrentLevel);
-        float scale = holders[1].transform.localScale.x;
         level.ResetTrees(holders[1].transform.parent);
-        Assert.Equal(scale * 0.8f, holders[1].transform.localScale.x, 4);
+        Assert.Equal(0.8f, holders[1].transform.localScale.x, 4);
         Assert.Equal(1, holders[1].transform.childCount);
 
         level.secondsRemaining = 65.5f;

@@ -150,6 +150,10 @@ public class ParticleTests : EngineTest
         ion.numberOfPositives = 3;
         Engine.Frame();
         Assert.Same(first, ion.Universe);
+        ion.Universe = first;
+        Assert.Same(first, ion.Universe);
+        Assert.Same(first.transform, go.transform.parent);
+        Assert.Equal(1, first.Count());
         Assert.Equal("q =+3", ion.countTextSign.text + ion.countText.text);
         ion.numberOfNegatives = 5;
         Engine.Frame();

@@ -62,7 +62,7 @@ public class CalibrationLevelPush : DragonLevel
 			Dragon.GetComponent<MoveDragonPush>().SetValues(new Vector2(10000.0f, -10000.0f));
 		}
 		
-		CheckWind();
+		base.Reset();
 		StartCoroutine("InteractionHandler");
 	}
 	

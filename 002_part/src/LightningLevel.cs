@@ -117,9 +117,8 @@ public class LightningLevel : DragonLevel {
 
 			Debug.Log (so.transform.localScale);
 			Debug.Log (so.arrScales [level]);
-			// This multiplies the holder's current scale, so every reload compounds it; with
-			// scales 0.8 and then 0.5 the holder ends at 0.4 of its first size.
-			so.transform.localScale = so.transform.localScale * so.arrScales [level];
+			// The holder's scale is set from the tree line's scale, so a reload does not compound it.
+			so.transform.localScale = Vector3.one * so.arrScales [level];
 			Debug.Log (so.transform.localScale.ToString ("F3"));
 
 			LL_DynamicShockableObject dso = tShockableObjectPivot.GetComponent<LL_DynamicShockableObject> ();
@@ -471,6 +470,7 @@ public class LightningLevel : DragonLevel {
 		// ShowHelp turns input back on; the simulation, not the user, drives the cloud.
 		Game.instance.acceptInputs = false;
 		isRunning = true;
+		currentDropTime = 0;
 		
 		if (WELVEVELData.instance != null)
 		{
@@ -657,6 +657,7 @@ public class LightningLevel : DragonLevel {
 			_isPaused = false;
 			
 			_PauseButton.transform.GetChild(0).GetComponent<Text>().text = "P A U S E";
+			_PauseBackground.SetActive(false);
 		}
 	}
 

@@ -17,9 +17,12 @@ public class SL_Ion : MonoBehaviour {
 	public SL_Universe Universe
 	{ 
 		get { return universe; }
-		// Leaving the old universe first keeps an ion listed in at most one universe.
+		// Leaving the old universe first keeps an ion listed in at most one universe. Setting the
+		// universe it is already in changes nothing.
 		set
 		{    
+			if (value == universe)
+				return;
 			SL_Universe oldUniverse = universe;
 			universe = value;
 			if (oldUniverse != null)
