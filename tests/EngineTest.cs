@@ -86,11 +86,15 @@ public abstract class EngineTest : IDisposable
     protected static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
         Assert.True((expected - actual).magnitude < tolerance, "expected " + expected.ToString("F3") + " but was " + actual.ToString("F3"));
 
+    /// <summary>The CSV's lines as the game has written them so far, split into fields.</summary>
+    protected string[][] CsvLines(string session = "T1") =>
+        File.ReadAllLines(Path.Combine(DataPath, "logs", session + ".csv")).Select(l => l.Split(',')).ToArray();
+
     /// <summary>Saves the research log and gives the CSV's lines, split into fields.</summary>
     protected string[][] SavedLog(string session = "T1")
     {
         WELVEVELData.instance.SaveAllDataToCSV();
-        return File.ReadAllLines(Path.Combine(DataPath, "logs", session + ".csv")).Select(l => l.Split(',')).ToArray();
+        return CsvLines(session);
     }
 
     protected string[] Events(string session = "T1") => SavedLog(session).Select(f => f[3]).ToArray();

@@ -57,7 +57,7 @@ public class GameTests : EngineTest
         Assert.EndsWith("." + SystemInfo.deviceUniqueIdentifier, WELVEVELData.GenerateGUID());
         DateTime later = WELVEVELData.customEpoch.AddSeconds(90);
         Assert.Equal(later, WELVEVELData.ConvertFromEpochTimestamp(90));
-        Assert.Equal(90000, WELVEVELData.ConvertToEpochTimestamp(later));
+        Assert.Equal(90, WELVEVELData.ConvertToEpochTimestamp(later));
 
         string directory = Directory.GetCurrentDirectory();
         Directory.SetCurrentDirectory(DataPath);
@@ -129,6 +129,7 @@ public class GameTests : EngineTest
         first.NextSection();
         Engine.Frame();
         Assert.False(first);
+        Assert.Equal(new[] { "LoadSection", "LevelReset", "SL_HelpStart" }, CsvLines().Select(f => f[3]));
         Assert.Equal(0, Game.instance.currentSection);
     }
 
@@ -159,14 +160,17 @@ public class GameTests : EngineTest
         Assert.True(Screen.lockCursor);
         Key(KeyCode.Q);
         Assert.True(Engine.QuitRequested);
+        Assert.Equal("ResearcherQuit", CsvLines().Last()[3]);
         Assert.Equal(new[] { "RestartSection", "LoadSection", "ResearcherQuit" },
             Events().Where(e => e == "RestartSection" || e == "ResearcherQuit" || e == "LoadSection").Skip(1));
 
         Ctrl(KeyCode.F12);
         Assert.False(game);
+        Assert.Equal("NewSession", CsvLines().Last()[3]);
         Game reloaded = Game.instance;
         Ctrl(KeyCode.I);
         Assert.False(reloaded);
+        Assert.Equal("LoadSection", CsvLines().Last()[3]);
     }
 
     [Fact]

@@ -443,6 +443,7 @@ public class LightningLevelTests : EngineTest
         follow.Continue();
         Engine.Frame();
         Assert.False(game);
+        Assert.Equal(4, CsvLines().Count(f => f[3] == "LoadSection"));
     }
 
     [Fact]

@@ -62,7 +62,9 @@ public class FollowScreen : MonoBehaviour
 			break;
 
 		default:
-			// Any other step reloads scene 0.
+			// Any other step saves the log and reloads scene 0.
+			if (WELVEVELData.instance != null)
+				WELVEVELData.instance.SaveAllDataToCSV();
 			Application.LoadLevel(0);
 			break;
 		}

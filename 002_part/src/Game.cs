@@ -376,6 +376,8 @@ public class Game : MonoBehaviour
         if (Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl))
             if (Input.GetKeyDown(KeyCode.I))
             {
+                if (WELVEVELData.instance != null)
+                    WELVEVELData.instance.SaveAllDataToCSV();
                 Application.LoadLevel(0);
             }
 
@@ -422,6 +424,8 @@ public class Game : MonoBehaviour
                 //before moving the section we Log
                 if (WELVEVELData.instance != null)
                     WELVEVELData.instance.Log(instance.userID, "NewSession", string.Empty);
+                if (WELVEVELData.instance != null)
+                    WELVEVELData.instance.SaveAllDataToCSV();
 
                 // restart game
                 Application.LoadLevel(Application.loadedLevel);
@@ -448,6 +452,8 @@ public class Game : MonoBehaviour
                 
                     if (WELVEVELData.instance != null)
                         WELVEVELData.instance.Log(instance.userID, "ResearcherQuit", string.Empty);
+                    if (WELVEVELData.instance != null)
+                        WELVEVELData.instance.SaveAllDataToCSV();
 
                     StopAllCoroutines();
                     Application.Quit();
@@ -603,6 +609,8 @@ public class Game : MonoBehaviour
         {
 
             // end the experiment
+            if (WELVEVELData.instance != null)
+                WELVEVELData.instance.SaveAllDataToCSV();
             Application.LoadLevel(0);
 
             // return

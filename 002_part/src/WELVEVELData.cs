@@ -286,12 +286,11 @@ public class WELVEVELData : MonoBehaviour {
         return WELVEVELData.customEpoch.AddSeconds(timestamp);
     }
     /// <summary>
-    /// Returns milliseconds from the epoch, not seconds, so it does not round-trip through
-    /// ConvertFromEpochTimestamp.
+    /// Returns whole seconds from the epoch, as ConvertFromEpochTimestamp reads them.
     /// </summary>
     public static double ConvertToEpochTimestamp(DateTime date)
     {
-        return System.Math.Floor((date.ToUniversalTime() - customEpoch).TotalMilliseconds);
+        return System.Math.Floor((date.ToUniversalTime() - customEpoch).TotalSeconds);
     }
     public void AddPulse(string eventName)
     {
