@@ -42,16 +42,20 @@ public class DisplayTests : EngineTest
         meter.numbers = new TextMesh[7];
         for (int i = 0; i < 7; i++) meter.numbers[i] = Make<TextMesh>("Digit" + i);
         Engine.Frame();
-        Assert.Equal("01.00+", string.Concat(System.Array.ConvertAll(meter.numbers, n => n.text)));
+        Assert.Equal("01.000+", string.Concat(System.Array.ConvertAll(meter.numbers, n => n.text)));
 
         meter.meterValue = -12345f;
-        Assert.Equal("12.3E4-", string.Concat(System.Array.ConvertAll(meter.numbers, n => n.text)));
+        Assert.Equal("12.3E3-", string.Concat(System.Array.ConvertAll(meter.numbers, n => n.text)));
         Assert.Equal(Color.red, meter.numbers[5].GetComponent<Renderer>().material.color);
         Assert.Equal(meter.eFontSize, meter.numbers[4].fontSize);
 
         meter.meterValue = 0f;
         Assert.Equal("00.000", string.Concat(System.Array.ConvertAll(meter.numbers, n => n.text)));
         Assert.Equal(Color.yellow, meter.numbers[4].GetComponent<Renderer>().material.color);
+        meter.meterValue = 250f;
+        Assert.Equal("25.0E1+", string.Concat(System.Array.ConvertAll(meter.numbers, n => n.text)));
+        meter.meterValue = 2.5f;
+        Assert.Equal("02.500+", string.Concat(System.Array.ConvertAll(meter.numbers, n => n.text)));
     }
 
     [Fact]
@@ -108,12 +112,15 @@ public class DisplayTests : EngineTest
         Assert.Equal(new Vector2(0.5f, 0f).ToString(), tileMaterial.mainTextureOffset.ToString());
         Engine.Run(0.2f);
         Assert.Equal(new Vector2(0.5f, 0.5f).ToString(), tileMaterial.mainTextureOffset.ToString());
-        float x = scroll.GetComponent<Renderer>().material.mainTextureOffset.x;
-        Assert.Equal(1f - 11 * 0.005f, (x % 1 + 1) % 1, 3);
+        Material scrolled = scroll.GetComponent<Renderer>().material;
+        Assert.Equal(-11 * 0.005f, scrolled.mainTextureOffset.x, 3);
         Assert.Equal(Quaternion.Euler(new Vector3(0, 360 * 0.22f, 0)).ToString(), spin.transform.rotation.ToString());
         Assert.True(burst);
         Engine.Run(0.8f);
         Assert.False(burst);
+        scrolled.mainTextureOffset = new Vector2(-0.998f, 0);
+        Engine.Frame();
+        Assert.Equal(-0.003f, scrolled.mainTextureOffset.x, 3);
     }
 
     [Fact]

@@ -95,6 +95,21 @@ public class ParticleTests : EngineTest
         Assert.Equal(Vector3.zero, pushed.GetComponent<Rigidbody>().velocity);
         pushed.Stop();
         Assert.Equal(Quaternion.identity, pushed.transform.rotation);
+
+        ChargedParticle small = Particle(field, new Vector3(-1.5f, 0, 0), 0, 1);
+        small.transform.localScale = positive.transform.localScale = Vector3.one * 0.5f;
+        small.mergeOnCollision = true;
+        Engine.Run(0.5f);
+        small.Stop();
+        Vector3 stoppedAt = small.position;
+        Engine.Run(0.1f);
+        AssertNear(stoppedAt, small.position);
+        Engine.Run(0.4f);
+        small.ResetPosition();
+        Engine.Run(0.1f);
+        AssertNear(new Vector3(-1.5f, 0, 0), small.position);
+        for (int i = 0; i < 300 && small; i++) Engine.Frame();
+        Assert.False(small);
     }
 
     [Fact]
@@ -118,7 +133,7 @@ public class ParticleTests : EngineTest
         Assert.Equal(new[] { 3, 5, 2 }, new[] { atom.protons, atom.electrons, atom.neutrons }.Select(set => set.Count(p => p.activeSelf)));
         atom.UpdateChargeText();
         Assert.Equal("2q=-", atom.countText.text + atom.countTextSign.text);
-        Assert.Equal(game.kMod * -2 / 4f, atom.GetE(new Vector3(4, 0, 0)));
+        Assert.Equal(game.kMod * -2 / 16f, atom.GetE(new Vector3(4, 0, 0)));
 
         atom.GrowElectrons(true);
         Assert.Equal(5, atom.eCountSpheres.Count(s => s.activeSelf));
@@ -133,8 +148,12 @@ public class ParticleTests : EngineTest
         Assert.Equal(1f, atom.electrons[0].GetComponent<Animation>()["Orbit"].speed);
         atom.electrons[0].GetComponent<Animation>().Play("Orbit");
         atom.PauseElectrons();
-        Assert.Equal(0f, go.GetComponent<Spin>().spinRate);
+        Spin spin = go.GetComponent<Spin>();
+        Assert.False(spin.enabled);
         Assert.False(atom.electrons[0].GetComponent<Animation>().isPlaying);
+        atom.PauseElectrons(false);
+        Assert.True(spin.enabled);
+        Assert.Equal(360f, spin.spinRate);
     }
 
     [Fact]
@@ -178,9 +197,9 @@ public class ParticleTests : EngineTest
         go.AddComponent<CharacterController>();
         SL_DragIon drag = go.AddComponent<SL_DragIon>();
         Engine.Frame();
-        go.transform.position = new Vector3(3, 0, 5);
+        go.transform.position = new Vector3(2, 0, 5);
         GameObject wall = new GameObject("Wall");
-        wall.transform.position = new Vector3(3, 0, 5);
+        wall.transform.position = new Vector3(2, 0, 5);
         wall.AddComponent<Collider>();
         wall.AddComponent<Rigidbody>();
         Engine.Run(0.2f);

@@ -124,9 +124,8 @@ public class AL_Atom : MonoBehaviour
 
 	public void PauseElectrons(bool isPause)
 	{
-		// Pausing sets the spin rate to zero, but unpausing keeps the current value, so the spin
-		// does not resume here.
-		gameObject.GetComponent<Spin>().spinRate = isPause ? 0 : gameObject.GetComponent<Spin>().spinRate;
+		// Pausing switches the Spin off and unpausing switches it back on, so its rate is kept.
+		gameObject.GetComponent<Spin>().enabled = !isPause;
 
 		for (int a = 0 ; a < electronCount; a++)
 		{
@@ -243,12 +242,11 @@ public class AL_Atom : MonoBehaviour
 
 	public float GetR2(Vector3 point)
 	{
-		return Vector3.Distance(transform.position, point);
+		return (transform.position - point).sqrMagnitude;
 	}
 
 	/// <summary>
-	/// Charge over plain distance, not distance squared, scaled by the game's kMod; zero distance
-	/// divides by zero.
+	/// Charge over distance squared, scaled by the game's kMod; zero distance divides by zero.
 	/// </summary>
 	public float GetE(Vector3 point)
 	{

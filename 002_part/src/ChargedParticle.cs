@@ -127,9 +127,9 @@ public class ChargedParticle : MonoBehaviour
 			{
 				velocity += force / GetComponent<Rigidbody>().mass * Time.deltaTime;
 
-				// minDist holds a squared distance to the nearest opposite charge yet is compared
-				// with a plain scale, so a touching opposite charge stops the particle.
-				if (minDist < transform.localScale.x)
+				// minDist holds a squared distance to the nearest opposite charge and is compared
+				// with the squared scale, so a touching opposite charge stops the particle.
+				if (minDist < transform.localScale.x * transform.localScale.x)
 				{	
 					velocity = Vector3.zero;
 				}
@@ -144,6 +144,7 @@ public class ChargedParticle : MonoBehaviour
 		transform.position = startPosition;
 		GetComponent<Rigidbody>().velocity = Vector3.zero;
 		GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
+		velocity = Vector3.zero;
 		transform.rotation = Quaternion.identity;
 	}
 
@@ -152,6 +153,7 @@ public class ChargedParticle : MonoBehaviour
 		StopAllCoroutines();
 		GetComponent<Rigidbody>().velocity = Vector3.zero;
 		GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
+		velocity = Vector3.zero;
 		transform.rotation = Quaternion.identity;
 	}
 

@@ -53,9 +53,9 @@ public class SL_DragIon : MonoBehaviour
 	IEnumerator returnToStart(){
 		isDrag = false;
 
-		// Steps toward the start each frame until within about 0.32 units, then snaps exactly onto
-		// it.
-		while((this.transform.position - startPosition).sqrMagnitude > .1f){
+		// Steps returnSpeed toward the start each frame while farther than one step, then snaps
+		// exactly onto it.
+		while((this.transform.position - startPosition).sqrMagnitude > returnSpeed * returnSpeed){
 			Vector3 flatPosition = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
 			Vector3 moveDelta = ((startPosition+offset)-flatPosition).normalized;
 			cc.Move(moveDelta * returnSpeed);

@@ -58,12 +58,12 @@ public class SmallMeter : MonoBehaviour
                 string besoMainFighter = string.Empty + (clownShoe - (clownShoe % 100));
 
                 // Exponent comes from the digit count of the value floored to hundreds, e.g. 12345
-                // gives 12300, five digits, so E4.
-                numbers[5].text = string.Empty + (besoMainFighter.Length - 1);
+                // gives 12300, five digits, so 12.3E3.
+                numbers[5].text = string.Empty + (besoMainFighter.Length - 2);
             }
             else
             {
-                string joe = string.Format("{0:00.000#}", Mathf.Abs(meterValue));
+                string joe = string.Format("{0:00.0000}", Mathf.Abs(meterValue));
                 numbers[4].GetComponent<Renderer>().material.color = Color.yellow;
                 numbers[5].GetComponent<Renderer>().material.color = Color.yellow;
                 numbers[4].fontSize = fontSize;
