@@ -143,7 +143,7 @@ public static class GameAScene
         moving.sections = new LL_MovingObject.Section[3];
         for (int i = 0; i < 3; i++)
         {
-            GameObject section = Obj("Section" + i, background, new Vector3(-300 + 200 * i, -15, 100));
+            GameObject section = Obj("Section" + i, background, new Vector3(-300 + 200 * i, 25, 100));
             moving.sections[i] = new LL_MovingObject.Section { section = section.transform };
             if (i == 2) continue;
             Obj("Holder1", section, section.transform.position).AddComponent<LL_ShockableObjectHolder>().arrScales = new[] { 1f, -1f, -1f, -1f };

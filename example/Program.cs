@@ -15,6 +15,14 @@ public static class Program
     {
         ResearchCondition condition = args.Length > 0 ? Enum.Parse<ResearchCondition>(args[0], true) : ResearchCondition.Interactive;
         PlayerPrefs.SetString("SessionID", args.Length > 1 ? args[1] : "S1");
+        // Further arguments NAME=VALUE are stored settings: a whole number with SetInt, one with a
+        // decimal point with SetFloat.
+        for (int i = 2; i < args.Length; i++)
+        {
+            string[] setting = args[i].Split('=', 2);
+            if (setting[1].Contains('.')) PlayerPrefs.SetFloat(setting[0], Number(setting[1]));
+            else PlayerPrefs.SetInt(setting[0], int.Parse(setting[1], CultureInfo.InvariantCulture));
+        }
         Engine.AddScene("GameA", () => GameAScene.Build(condition));
         Engine.LoadScene(0);
 

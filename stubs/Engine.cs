@@ -201,7 +201,8 @@ namespace StandIn
         {
             MethodInfo m = FindMethod(b.GetType(), name, hasValue ? 1 : 0);
             if (m == null) return false;
-            Invoke(b, m, value);
+            // As in the engine, a method that returns IEnumerator runs as a coroutine.
+            if (Invoke(b, m, value) is IEnumerator routine) StartCoroutine(b, routine, name);
             return true;
         }
 

@@ -82,11 +82,10 @@ public class LightningLevelTests : EngineTest
         PlayerPrefs.SetInt("treeline0", 1);
         LoadGameA();
         LightningLevel level = RunningLevel();
-        LL_DynamicShockableObject tree = level.background.GetComponentsInChildren<LL_DynamicShockableObject>()[0];
-        tree.transform.position = new Vector3(-100, 40, 100);
+        LL_DynamicShockableObject tree = level.background.GetComponentsInChildren<LL_DynamicShockableObject>()[1];
         level.dragon.sparkTarget.numberOfPositives = 0;
-        level.cloudChargePoint.numberOfNegatives = 30;
-        Engine.MouseTo(PixelFor(-100), 900);
+        level.cloudChargePoint.numberOfNegatives = 15;
+        Engine.MouseTo(PixelFor(tree.transform.position.x), 900);
         Engine.Run(0.1f);
         Assert.Same(tree.shockedTexture, tree.tObject.GetComponent<Renderer>().material.mainTexture);
         Assert.False(tree.tObject.GetChild(0).gameObject.activeSelf);
@@ -181,7 +180,7 @@ public class LightningLevelTests : EngineTest
     {
         LoadGameA();
         LightningLevel level = Section<LightningLevel>(1);
-        level.StartCoroutine("DoWinGame");
+        Obj("Game/LightningScene").SendMessage("DoWinGame");
         Assert.False(level._PauseButton.activeSelf);
         Assert.True(Game.instance.stageCompleteAnimation.isPlaying);
         Engine.Run(3.6f);
@@ -190,7 +189,7 @@ public class LightningLevelTests : EngineTest
 
         Game.instance.LoadSectionNum(1);
         Engine.Run(0.6f);
-        level.StartCoroutine("LoseGame");
+        Obj("Game/LightningScene").SendMessage("LoseGame");
         Assert.Equal("failure", Obj("One shot audio").GetComponent<AudioSource>().clip.name);
         Engine.Run(2.7f);
         Assert.Equal(1, Game.instance.currentSection);
