@@ -423,9 +423,10 @@ public class Game : MonoBehaviour
 
                 //before moving the section we Log
                 if (WELVEVELData.instance != null)
+                {
                     WELVEVELData.instance.Log(instance.userID, "NewSession", string.Empty);
-                if (WELVEVELData.instance != null)
                     WELVEVELData.instance.SaveAllDataToCSV();
+                }
 
                 // restart game
                 Application.LoadLevel(Application.loadedLevel);
@@ -451,9 +452,10 @@ public class Game : MonoBehaviour
             {
                 
                     if (WELVEVELData.instance != null)
+                    {
                         WELVEVELData.instance.Log(instance.userID, "ResearcherQuit", string.Empty);
-                    if (WELVEVELData.instance != null)
                         WELVEVELData.instance.SaveAllDataToCSV();
+                    }
 
                     StopAllCoroutines();
                     Application.Quit();
