@@ -332,7 +332,8 @@ public static class GameAScene
         maker.localKMod = localKMod;
     }
 
-    /// <summary>The hand marker and the zones the dragon scripts cast rays at from z = 0.</summary>
+    /// <summary>The hand marker and the zones the dragon scripts cast rays at from z = 0, on layer 8
+    /// (their congruentLayer mask 256).</summary>
     static Transform Congruency(GameObject parent, Vector3 at)
     {
         GameObject congruency = Obj("Congruency", parent);
@@ -348,6 +349,7 @@ public static class GameAScene
         zone.transform.localScale = size;
         zone.AddComponent<Renderer>();
         zone.AddComponent<Collider>();
+        zone.layer = 8;
     }
 
     static SL_ForceBarGraph BarGraph(GameObject parent)

@@ -47,6 +47,7 @@ namespace UnityEngine
         internal bool selfActive = true;
 
         public string tag = "Untagged";
+        public int layer;
         public Transform transform { get; }
 
         public GameObject(string name)

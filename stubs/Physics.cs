@@ -118,11 +118,14 @@ namespace UnityEngine
     public static class Physics
     {
         /// <summary>The nearest enabled collider on an active object within maxDistance.</summary>
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray, out hit, maxDistance, ~0);
+
+        /// <summary>The same, counting only objects whose layer is in layerMask.</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
         {
             hit = new RaycastHit { distance = float.PositiveInfinity };
             foreach (Component c in Engine.components)
-                if (c is Collider collider && collider.enabled && collider.gameObject.activeInHierarchy)
+                if (c is Collider collider && collider.enabled && collider.gameObject.activeInHierarchy && (layerMask & (1 << collider.gameObject.layer)) != 0)
                 {
                     float t = collider.Entry(ray);
                     if (t >= 0f && t <= maxDistance && t < hit.distance) hit = new RaycastHit { collider = collider, distance = t };

@@ -45,6 +45,11 @@ public class GameTests : EngineTest
         Assert.Equal(6, second.Length);
         Assert.Equal("u,2", WELVEVELData.DecodeCSV(second[1]));
         Assert.Equal("x,y", WELVEVELData.DecodeCSV(second[4]));
+
+        WELVEVELData.instance.Log("u", "Third", string.Empty);
+        WELVEVELData.instance.sessionID = "T2";
+        WELVEVELData.instance.Log("u", "Fourth", string.Empty);
+        Assert.Equal(new[] { "T1,Third", "T2,Fourth" }, SavedLog("T2").Select(f => f[0] + "," + f[3]));
     }
 
     [Fact]
@@ -146,6 +151,14 @@ public class GameTests : EngineTest
         Ctrl(KeyCode.UpArrow);
         Assert.Equal(0, Game.instance.currentSection);
         Assert.Contains("ResearcherPreviousSection", Events());
+
+        Engine.Run(0.6f);
+        WELVEVELData.instance = null;
+        Ctrl(KeyCode.DownArrow);
+        Assert.Equal(1, Game.instance.currentSection);
+        Engine.Run(0.6f);
+        Ctrl(KeyCode.UpArrow);
+        Assert.Equal(0, Game.instance.currentSection);
     }
 
     [Fact]

@@ -25,6 +25,16 @@ public class LightningLevelTests : EngineTest
         return level;
     }
 
+    /// <summary>A collider on the default layer between z = 0 and the zone, then one frame.</summary>
+    static void CoverInFrontOf(Transform zone)
+    {
+        GameObject cover = new GameObject("Cover");
+        cover.transform.position = zone.position - new Vector3(0, 0, 50);
+        cover.transform.localScale = new Vector3(100, 100, 1);
+        cover.AddComponent<Collider>();
+        Engine.Frame();
+    }
+
     [Fact]
     public void InteractiveLightningLevelChargesTheCloudAndStrikesTheDragon()
     {
@@ -118,6 +128,12 @@ public class LightningLevelTests : EngineTest
         Engine.Run(4.1f);
         Assert.True(level.tEndScreen.gameObject.activeSelf);
         Assert.Equal("1", level.tEndScreen.GetComponent<QuestionScreen>().txtScore.text);
+
+        level.tEndScreen.gameObject.SetActive(false);
+        WELVEVELData.instance = null;
+        level.StartCoroutine("StageComplete");
+        Engine.Run(5.5f);
+        Assert.True(level.tEndScreen.gameObject.activeSelf);
     }
 
     [Fact]
@@ -270,6 +286,9 @@ public class LightningLevelTests : EngineTest
         Assert.True(move.bIsCongruent);
         Assert.False(move.tHand.gameObject.activeSelf);
         AssertNear(new Vector3(-70, 45, 100), dragon.transform.position);
+
+        CoverInFrontOf(move.tCongruency);
+        Assert.True(move.bIsCongruent);
     }
 
     [Fact]
@@ -312,6 +331,8 @@ public class LightningLevelTests : EngineTest
         Engine.Run(1f);
         Assert.True(push.bIsCongruent);
         AssertNear(new Vector3(-70, 45, 100), level.dragon.transform.position);
+        CoverInFrontOf(push.tCongruency);
+        Assert.True(push.bIsCongruent);
 
         MoveDragon move = level.dragon.gameObject.AddComponent<MoveDragon>();
         move.tHand = push.tHand;
@@ -405,6 +426,14 @@ public class LightningLevelTests : EngineTest
         Assert.Equal(3, tree.charge);
         Assert.Equal(0, level.cloudChargePoint.charge);
         Assert.NotNull(Obj("Spark(Clone)"));
+
+        GameObject rock = new GameObject("Rock");
+        rock.AddComponent<Renderer>();
+        LL_ShockableObject shockable = rock.AddComponent<LL_ShockableObject>();
+        shockable.level = level;
+        level.cloudChargePoint.numberOfNegatives = 20;
+        shockable.OnSpark();
+        Assert.Equal(0, level.cloudChargePoint.charge);
     }
 
     [Fact]

@@ -85,6 +85,15 @@ public class ParticleTests : EngineTest
         Assert.False(negative);
         Assert.Equal(1, positive.charge);
         Assert.Equal(3601f, positive.GetComponent<Rigidbody>().mass);
+        ChargedParticle between = Particle(field, new Vector3(5, 0, 0), 0, 1);
+        ChargedParticle left = Particle(field, new Vector3(4.5f, 0, 0), 2, 0);
+        ChargedParticle right = Particle(field, new Vector3(5.5f, 0, 0), 2, 0);
+        between.mergeOnCollision = true;
+        Engine.Run(0.1f);
+        Assert.False(between);
+        Assert.Equal(3, left.charge + right.charge);
+        Object.Destroy(left.gameObject);
+        Object.Destroy(right.gameObject);
 
         ChargedParticle pushed = Particle(field, new Vector3(10, 0, 0), 1, 0);
         pushed.unityPhysics = true;
@@ -186,6 +195,10 @@ public class ParticleTests : EngineTest
         second.Remove(ion);
         Assert.Null(ion.Universe);
         Assert.Equal(0, second.Count());
+        first.Add(ion);
+        Object.Destroy(go);
+        Engine.Frame();
+        Assert.Equal(0, first.Count());
     }
 
     [Fact]
@@ -205,6 +218,24 @@ public class ParticleTests : EngineTest
         Engine.Run(0.2f);
         Assert.Equal(drag.startPosition, go.transform.position);
         Assert.False(drag.isDrag);
+
+        Object.Destroy(wall);
+        Game.instance.acceptInputs = true;
+        new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        WELVEVELInput input = new GameObject("Input").AddComponent<WELVEVELInput>();
+        input.enabled = false;
+        input.users = new[] { new WELVEVELInput.KinectUser() };
+        go.SendMessage("OnMouseDown");
+        foreach (float x in new[] { 3f, -4f })
+        {
+            input.users[0].worldPosition = new Vector3(x, 2, 5);
+            Engine.Run(0.1f);
+            AssertNear(new Vector3(x, 0, 5), go.transform.position);
+        }
+        go.SendMessage("OnMouseUp");
+        input.users[0].worldPosition = new Vector3(1, 2, 5);
+        Engine.Run(0.1f);
+        AssertNear(new Vector3(-4, 0, 5), go.transform.position);
     }
 
     [Fact]

@@ -268,7 +268,8 @@ public class ChargedParticle : MonoBehaviour
 				    p.charge > 0 && charge < 0 		)
 				{
 					// This particle's charges and mass are added to p and this object is
-					// destroyed, so only opposite charges in the same universe combine.
+					// destroyed, so only opposite charges in the same universe combine. Its flag is
+					// cleared so it merges no more while its destruction is pending.
 					p.negativeCharges += negativeCharges;
 					p.positiveCharges += positiveCharges;
 
@@ -280,6 +281,7 @@ public class ChargedParticle : MonoBehaviour
 						Instantiate(mergeParticlePrefab,transform.position,transform.rotation);
 					}
                     Destroy(gameObject);
+					mergeOnCollision = false;
 
 				}
 			}

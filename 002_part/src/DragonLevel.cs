@@ -52,7 +52,8 @@ public class DragonLevel : Level
 	
 	
 	void OnDisable(){
-		this.interactiveHelpCards.gameObject.SetActive(false);
+		if (interactiveHelpCards)
+			this.interactiveHelpCards.gameObject.SetActive(false);
 	}
 	
 

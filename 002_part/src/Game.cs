@@ -166,7 +166,7 @@ public class Game : MonoBehaviour
         if (WELVEVELData.instance != null)
             WELVEVELData.customEpoch = new System.DateTime(2013, 10, 1, 0, 0, 0, System.DateTimeKind.Utc);
 
-        if (PlayerPrefs.GetString("SessionID") != null)
+        if (WELVEVELData.instance != null && PlayerPrefs.GetString("SessionID") != string.Empty)
         {
             WELVEVELData.instance.sessionID = PlayerPrefs.GetString("SessionID");
             WELVEVELData.instance.sessionIDSet = true;
@@ -399,7 +399,8 @@ public class Game : MonoBehaviour
                 
                 // Data is written to CSV before the move, so events logged so far are saved even
                 // if the section change is refused.
-                WELVEVELData.instance.SaveAllDataToCSV();
+                if (WELVEVELData.instance != null)
+                    WELVEVELData.instance.SaveAllDataToCSV();
                
                 PreviousSection();
             }
@@ -410,7 +411,8 @@ public class Game : MonoBehaviour
                 if (WELVEVELData.instance != null)
                     WELVEVELData.instance.Log(instance.userID, "ResearcherNextSection", string.Empty);
 
-                WELVEVELData.instance.SaveAllDataToCSV();
+                if (WELVEVELData.instance != null)
+                    WELVEVELData.instance.SaveAllDataToCSV();
            
                 NextSection();
             }
@@ -641,7 +643,7 @@ public class Game : MonoBehaviour
 
     /// <summary>
     /// Steps back over non-matching sections, never below 0. With currentSection 2 and sections 1
-    /// and 0 not matching, it stops at 0 and loads nothing.
+    /// and 0 not matching, it stays at 2 and loads nothing.
     /// </summary>
     public void PreviousSection()
     {
@@ -660,6 +662,9 @@ public class Game : MonoBehaviour
         if (!levels[currentSection].IsCondition(instance.options.condition))
         {
             PreviousSection();
+            // nothing earlier matched: stay on the section this step started from
+            if (!levels[currentSection].IsCondition(instance.options.condition))
+                currentSection += 1;
         }
         else
         {

@@ -50,7 +50,8 @@ public class LL_ShockableObject : MonoBehaviour{
 	/// s, then restores the original look.
 	/// </summary>
 	public virtual IEnumerator DoSpark(){
-		if(WELVEVELData.instance!=null){
+		// Logging is skipped when there is no dragon, since its position is part of the record.
+		if(WELVEVELData.instance!=null&&level.dragon!=null){
 			WELVEVELData.instance.Log(Game.instance.userID, "LL_TreeShock", "P:" + level.cloud.transform.position.ToString() + "|C:" + level.cloud.GetComponentInChildren<SL_Ion>().charge + "|D:" + level.dragon.transform.position.ToString() + "|T:" + transform.position.ToString());
 		}
 		if(Game.instance.sounds.zap!=null)AudioSource.PlayClipAtPoint(Game.instance.sounds.zap, Camera.main.transform.position, Game.instance.options.FXVolume);

@@ -554,7 +554,8 @@ public class LightningLevel : DragonLevel {
 			WELVEVELData.instance.Log(Game.instance.userID, "LL_DragonHitRate", ((float)_dragonHits/(float)_attempts).ToString());
 		}
 		
-		WELVEVELData.instance.SaveAllDataToCSV ();
+		if (WELVEVELData.instance != null) 
+			WELVEVELData.instance.SaveAllDataToCSV ();
 
 		yield return Game.instance.StartCoroutine ("StageCompleteFeedback");
 		// Waits three seconds after the feedback before the end score screen appears.

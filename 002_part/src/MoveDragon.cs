@@ -91,8 +91,8 @@ public class MoveDragon : MonoBehaviour {
 		Debug.DrawRay(ray.origin, ray.direction*1000, Color.red);
 		
 		RaycastHit hit;
-		// With this overload the third argument is the ray's maximum distance, not a layer mask.
-		if (Physics.Raycast(ray, out hit, congruentLayer)) 
+		// The ray has no length limit and sees only the congruent layer.
+		if (Physics.Raycast(ray, out hit, Mathf.Infinity, congruentLayer)) 
 		{
 			if (tCongruency == hit.transform) 
 			{

@@ -103,10 +103,10 @@ public class MoveDragonPush : MoveDragon {
 	
 	public override Vector3 GetPosition ()
 	{
-		if (fMinZ < 10000 && fMaxZ > -10000) 
+		if (fMinZ < 10000 && fMaxZ > -10000 && fMaxZ != fMinZ) 
 		{
 			// Nearer hand gives a larger value; with min 1.0, max 2.0 and current 1.25, invert is
-			// 0.75. Equal bounds divide by zero.
+			// 0.75. Equal bounds, as after the first calibration reading, keep the last position.
 			float invert = (fMaxZ - fCurrZ) / (fMaxZ - fMinZ);
 			vPosition = new Vector3 (invert, invert, 0);
 		}
@@ -159,8 +159,8 @@ public class MoveDragonPush : MoveDragon {
 		Debug.DrawRay(ray.origin, ray.direction*1000, Color.red);
 		
 		RaycastHit hit;
-		// As in the base class, congruentLayer is taken here as a maximum distance.
-		if (Physics.Raycast(ray, out hit, congruentLayer)) 
+		// As in the base class, the ray sees only the congruent layer.
+		if (Physics.Raycast(ray, out hit, Mathf.Infinity, congruentLayer)) 
 		{
 			if (tCongruency == hit.transform) 
 			{

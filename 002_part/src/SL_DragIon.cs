@@ -39,23 +39,27 @@ public class SL_DragIon : MonoBehaviour
         mousePosition = WELVEVELInput.instance.users[0].worldPosition;
     }
 
-	void moveToMouse(){
-		// Keeps the ion on its starting depth plane so dragging works only in screen space.
-		Vector3 tempMP = new Vector3(mousePosition.x, mousePosition.y, startPosition.z);
-		Vector3 tempPos = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
-		Vector3 direction = ((tempMP+offset)-tempPos).normalized;
-		direction = (tempMP + offset) - tempPos;
-		// Movement along y is discarded, so the drag only follows the pointer horizontally.
-		direction.y = 0;
-		cc.Move (direction);
+	IEnumerator moveToMouse(){
+		// Each frame while dragged. Keeps the ion on its starting depth plane so dragging works
+		// only in screen space.
+		while (isDrag) {
+			Vector3 tempMP = new Vector3(mousePosition.x, mousePosition.y, startPosition.z);
+			Vector3 tempPos = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
+			Vector3 direction = ((tempMP+offset)-tempPos).normalized;
+			direction = (tempMP + offset) - tempPos;
+			// Movement along y is discarded, so the drag only follows the pointer horizontally.
+			direction.y = 0;
+			cc.Move (direction);
+			yield return null;
+		}
 	}
 
 	IEnumerator returnToStart(){
 		isDrag = false;
 
-		// Steps returnSpeed toward the start each frame while farther than one step, then snaps
-		// exactly onto it.
-		while((this.transform.position - startPosition).sqrMagnitude > returnSpeed * returnSpeed){
+		// Steps returnSpeed toward the start (plus offset) on the start's depth plane each frame
+		// while farther than one step there, then snaps exactly onto the start.
+		while(((startPosition+offset) - new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z)).sqrMagnitude > returnSpeed * returnSpeed){
 			Vector3 flatPosition = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
 			Vector3 moveDelta = ((startPosition+offset)-flatPosition).normalized;
 			cc.Move(moveDelta * returnSpeed);
@@ -71,8 +75,7 @@ public class SL_DragIon : MonoBehaviour
         if (Game.instance.acceptInputs && isDraggable)
         {
             isDrag = true;
-            // moveToMouse is not an iterator, so starting it by name as a coroutine gives no
-            // per-frame motion.
+            // moveToMouse follows the pointer each frame until the ion is let go.
             StartCoroutine("moveToMouse");
         }
     }

@@ -43,7 +43,7 @@ public class SL_Ion : MonoBehaviour {
 
 	void OnDestroy() {
 		if (universe != null) {
-			this.universe = null;
+			this.Universe = null;
 		}
 	}
 

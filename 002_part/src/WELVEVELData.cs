@@ -145,11 +145,10 @@ public class WELVEVELData : MonoBehaviour {
     public bool SaveAllDataToCSV()
     {
         string line = string.Empty;
-        // Every line uses the current sessionID instead of the one stored on the entry, and
-        // timeStamp is written unescaped.
+        // Every line uses the sessionID stored on its entry, and timeStamp is written unescaped.
         foreach (LogObject lo in myLogs)
         {
-            line += sessionID;
+            line += lo.sessionID;
             line += ",";
             line += EncodeCSV(lo.userName);
             line += ",";

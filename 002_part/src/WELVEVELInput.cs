@@ -191,7 +191,7 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
         for (int i = 0; i < users.Length; i++)
         {
             users[i] = new KinectUser();
-            users[i].position = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height / 2, 10f));
+            users[i].worldPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height / 2, 10f));
         }
         // kinect2Sensor must be assigned. When it is active, the camera plane starts hidden, and
         // Ctrl+K can bring it back.
@@ -352,7 +352,7 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
         users[user].worldSkeleton = new Skeleton();
         users[user].localSkeleton = new Skeleton();
         //if something is tracked now for this user
-        if (users[user] != null && kinect2Sensor.GetUsersCount() >= user)
+        if (users[user] != null && kinect2Sensor.GetUsersCount() > user)
         {
             long p=kinect2Sensor.GetUserIdByIndex(user);
             users[user].worldSkeleton.Hips = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.SpineBase);
