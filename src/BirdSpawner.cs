@@ -26,22 +26,22 @@ public class BirdSpawner : MonoBehaviour {
 
 	public void ClearBirds ()
 	{
-		BirdScript[] bxa = GetComponentsInChildren<BirdScript>();
-		foreach (BirdScript bx in bxa)
+		BirdScript[] birds = GetComponentsInChildren<BirdScript>();
+		foreach (BirdScript bird in birds)
 		{
-			Destroy(bx.gameObject);
+			Destroy(bird.gameObject);
 		}
 	}
 
 
 	private float GetRandomYPosition() {
 		
-		int iNuber = UnityEngine.Random.Range (0, 10);
+		int iRoll = UnityEngine.Random.Range (0, 10);
 		//60% chance of being up high
-		if (iNuber < 6)
+		if (iRoll < 6)
 			return UnityEngine.Random.Range (45.0f, 61.0f);
 		//30% chance of being up lower
-		else if (iNuber < 9)
+		else if (iRoll < 9)
 			return UnityEngine.Random.Range (20.0f, 45.0f);
 		//10% chance of beign lower 
 		else
@@ -71,10 +71,10 @@ public class BirdSpawner : MonoBehaviour {
             Transform bird = Instantiate(BirdPrefab, vBirdPos, Quaternion.identity) as Transform;          
             // Parenting to the spawner is what lets ClearBirds find every bird.
             bird.transform.parent = transform;
-            BirdScript bs = bird.GetComponent<BirdScript>();
+            BirdScript birdScript = bird.GetComponent<BirdScript>();
 
-			bs.fSpeed = this.BirdSpeed;
-			bs.level = this.level;
+			birdScript.fSpeed = this.BirdSpeed;
+			birdScript.level = this.level;
 			
 
 			yield return new WaitForSeconds(TimeBetweenBirds);

@@ -169,8 +169,8 @@ public class ChargedParticle : MonoBehaviour
 			if (p == this)
 				continue;
 
-			Vector3 temp = position - p.position;
-			float r2 = temp.sqrMagnitude;
+			Vector3 offset = position - p.position;
+			float r2 = offset.sqrMagnitude;
 			// Like charges give a positive force that points away from p, and opposite charges
 			// pull toward it; two particles at the same position divide by zero.
 			float force = Game.instance.kMod * ((charge * p.charge) / r2);
@@ -256,10 +256,10 @@ public class ChargedParticle : MonoBehaviour
 			}
 			// Clearing the other particle's flag during the merge stops it from merging back into
 			// this one in its own callback; the flag is restored afterward.
-			bool this_mergeOnCollision = false;
+			bool otherMergeOnCollision = false;
 			if (	p.mergeOnCollision	)
 			{
-				this_mergeOnCollision = true;
+				otherMergeOnCollision = true;
 				p.mergeOnCollision = false;
 			}
 			if (p.universe != null && universe != null && p.universe == universe)
@@ -285,7 +285,7 @@ public class ChargedParticle : MonoBehaviour
 
 				}
 			}
-			if (this_mergeOnCollision)
+			if (otherMergeOnCollision)
 			{
 				p.mergeOnCollision = true;
 			}

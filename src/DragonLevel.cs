@@ -64,14 +64,14 @@ public class DragonLevel : Level
 				
             // The cloud follows user 0 with x clamped to [-150, maxCloudX] and y fixed at 70. For
             // example, x = -20 becomes -35.
-            Vector3 temp = WELVEVELInput.instance.users[0].worldPosition;
+            Vector3 newCloudPos = WELVEVELInput.instance.users[0].worldPosition;
 			
-			temp.x = temp.x >maxCloudX ? maxCloudX: temp.x;
-			temp.x = temp.x < -150.0f ? -150.0f : temp.x;
+			newCloudPos.x = newCloudPos.x >maxCloudX ? maxCloudX: newCloudPos.x;
+			newCloudPos.x = newCloudPos.x < -150.0f ? -150.0f : newCloudPos.x;
 			
-			temp.y = 70;
+			newCloudPos.y = 70;
 			
-            cloud.position = temp;
+            cloud.position = newCloudPos;
             cloudSeparationPaused = false;
 			
         }

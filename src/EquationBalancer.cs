@@ -146,11 +146,11 @@ public class EquationBalancer : MonoBehaviour
 		E = _q2 / Mathf.Pow(r_, 1.5f);
 	}
 
-	private float ScaleClamp(float var, float min, float max, float scaleMax, float scaleMin)
+	private float ScaleClamp(float value, float min, float max, float scaleMax, float scaleMin)
 	{
-		// A linear map divided by (max-min)(scaleMax-scaleMin)/3, e.g. var 1.26, min 0.01, max
+		// A linear map divided by (max-min)(scaleMax-scaleMin)/3, e.g. value 1.26, min 0.01, max
 		// 2.5, scaleMax 20, scaleMin 0.2 gives about 0.28.
-		float scale = ((var - min) / ((max - min) * (scaleMax - scaleMin) / 3f)) + scaleMin;
+		float scale = ((value - min) / ((max - min) * (scaleMax - scaleMin) / 3f)) + scaleMin;
 		return scale;
 	}
 	void Reset()

@@ -145,9 +145,9 @@ public class Game : MonoBehaviour
     /// <summary>
     /// Each message replaces the panel text, so only the latest log and its stack trace are shown.
     /// </summary>
-    void PrintLogs(string _ls, string _st, LogType type)
+    void PrintLogs(string logString, string stackTrace, LogType type)
     {
-        DebugPanel.text = _ls + " \n " + _st;
+        DebugPanel.text = logString + " \n " + stackTrace;
     }
 
 	private Text txtLevel;

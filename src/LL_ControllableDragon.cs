@@ -97,11 +97,11 @@ public class LL_ControllableDragon : LL_Dragon{
 		Vector2 a = minMaxControlPositions[0];
 		Vector2 b = minMaxControlPositions[1];
 		
-		float fBarderSizeYBottom = 0.1f;
-		float fBarderSizeYTop = 0.75f;
-		float p = fBarderSizeYTop-fBarderSizeYBottom;
-		screenPosition.y = Mathf.Clamp(screenPosition.y, fBarderSizeYBottom, fBarderSizeYTop);
-		screenPosition.y = screenPosition.y.Remap(fBarderSizeYBottom, fBarderSizeYTop, 0, 1);
+		float fBorderSizeYBottom = 0.1f;
+		float fBorderSizeYTop = 0.75f;
+		float p = fBorderSizeYTop-fBorderSizeYBottom;
+		screenPosition.y = Mathf.Clamp(screenPosition.y, fBorderSizeYBottom, fBorderSizeYTop);
+		screenPosition.y = screenPosition.y.Remap(fBorderSizeYBottom, fBorderSizeYTop, 0, 1);
 		
 		
 		Vector2 transformOffset = new Vector2(1-screenPosition.x, screenPosition.y);

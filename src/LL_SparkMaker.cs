@@ -67,11 +67,11 @@ public class LL_SparkMaker : MonoBehaviour{
 		}
 		
 		float f = 0.0f;
-		// Uses squared distance, giving an inverse-square force; coincident ions give d of 0 and
+		// Uses squared distance, giving an inverse-square force; coincident ions give sqrDistance of 0 and
 		// an infinite or NaN result.
-		float d = Vector3.SqrMagnitude(pos2 - pos1);
+		float sqrDistance = Vector3.SqrMagnitude(pos2 - pos1);
 		// Opposite charges give a negative F, so attraction is the negative side.
-		f = (Game.instance.kMod + localKMod)*(ion1.charge * ion2.charge / d);
+		f = (Game.instance.kMod + localKMod)*(ion1.charge * ion2.charge / sqrDistance);
 		
 		return f;
 	}
@@ -91,13 +91,13 @@ public class LL_SparkMaker : MonoBehaviour{
 		if(f < -1*sparkCutoff){			
 			BalanceCharges(start, target);
 			
-			GameObject o = GameObject.Instantiate(sparkPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject spark = GameObject.Instantiate(sparkPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 			// f is negative here, so the scale shrinks as attraction grows; F -20 adds -2.1 to x
 			// and y.
-			o.transform.localScale += new Vector3(0.0f + (0.1f*f - 0.1f), 0.0f + (0.1f*f - 0.1f), 0.0f);
-			SL_Spark s = o.GetComponent<SL_Spark>();
-			s.startPoint = start.transform.position;
-			s.endPoint = target.transform.position;
+			spark.transform.localScale += new Vector3(0.0f + (0.1f*f - 0.1f), 0.0f + (0.1f*f - 0.1f), 0.0f);
+			SL_Spark sparkScript = spark.GetComponent<SL_Spark>();
+			sparkScript.startPoint = start.transform.position;
+			sparkScript.endPoint = target.transform.position;
 			
 			// Both ions' parents get OnSpark, letting either a dragon or a tree react without
 			// requiring a receiver.

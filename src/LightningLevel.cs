@@ -416,28 +416,28 @@ public class LightningLevel : DragonLevel {
 					{
 						lstTrackingData.Add (new TrackingData
 						                     {
-							Column1 = Game.instance.userID,
-							Column2 = "LL_LeftHandPosition",
-							Column3 = WELVEVELInput.instance.users [WELVEVELInput.instance.mouseUser].leftHandPosition.ToString("F3")
+							UserName = Game.instance.userID,
+							EventName = "LL_LeftHandPosition",
+							EventData = WELVEVELInput.instance.users [WELVEVELInput.instance.mouseUser].leftHandPosition.ToString("F3")
 						});
 
 						lstTrackingData.Add (new TrackingData
 						                     {
-							Column1 = Game.instance.userID,
-							Column2 = "LL_RightHandPosition",
-							Column3 = WELVEVELInput.instance.users [WELVEVELInput.instance.mouseUser].rightHandPosition.ToString("F3")
+							UserName = Game.instance.userID,
+							EventName = "LL_RightHandPosition",
+							EventData = WELVEVELInput.instance.users [WELVEVELInput.instance.mouseUser].rightHandPosition.ToString("F3")
 						});
 
 						lstTrackingData.Add (new TrackingData
 						                         {
-							Column1 = Game.instance.userID,
-							Column2 = "LL_CloudQ",
-							Column3 = partialCharge.ToString ("F3")
+							UserName = Game.instance.userID,
+							EventName = "LL_CloudQ",
+							EventData = partialCharge.ToString ("F3")
 						});
 
 						foreach (TrackingData data in lstTrackingData) 
 						{
-							WELVEVELData.instance.Log (data.Column1, data.Column2, data.Column3);
+							WELVEVELData.instance.Log (data.UserName, data.EventName, data.EventData);
 						}
 						
 						lstTrackingData.Clear ();
@@ -537,7 +537,7 @@ public class LightningLevel : DragonLevel {
 		// Log data before changing view
 		foreach (TrackingData data in lstTrackingData) 
 		{
-			WELVEVELData.instance.Log (data.Column1, data.Column2, data.Column3);
+			WELVEVELData.instance.Log (data.UserName, data.EventName, data.EventData);
 		}
 		
 		lstTrackingData.Clear ();
@@ -694,9 +694,9 @@ public class LightningLevel : DragonLevel {
 
 	private class TrackingData
 	{
-		public string Column1 { get; set; }
-		public string Column2 { get; set; }
-		public string Column3 { get; set; }
+		public string UserName { get; set; }
+		public string EventName { get; set; }
+		public string EventData { get; set; }
 	}
 	
 	// Update is called once per frame

@@ -91,8 +91,8 @@ public class MoveDragonPush : MoveDragon {
 		
 		if (kinectManager && kinectManager.IsInitialized()) 
 		{
-			KinectInterop.TrackingState screenPositionState = kinectManager.GetJointTrackingState(clientId, iRightHandIndex);
-			if (screenPositionState == KinectInterop.TrackingState.Tracked) 
+			KinectInterop.TrackingState handTrackingState = kinectManager.GetJointTrackingState(clientId, iRightHandIndex);
+			if (handTrackingState == KinectInterop.TrackingState.Tracked) 
 			{
 				Vector3 vRightHandPositionKinectDepth = kinectManager.GetJointPosition(clientId, iRightHandIndex);
 
@@ -121,8 +121,8 @@ public class MoveDragonPush : MoveDragon {
 		
 		if (kinectManager && kinectManager.IsInitialized()) 
 		{
-			KinectInterop.TrackingState screenPositionState = kinectManager.GetJointTrackingState(clientId, iRightHandIndex);
-			if (screenPositionState == KinectInterop.TrackingState.Tracked) 
+			KinectInterop.TrackingState handTrackingState = kinectManager.GetJointTrackingState(clientId, iRightHandIndex);
+			if (handTrackingState == KinectInterop.TrackingState.Tracked) 
 			{
 				// Only widens the range, so a single stray reading stays in the bounds until new
 				// values are set.

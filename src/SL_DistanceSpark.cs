@@ -51,14 +51,14 @@ public class SL_DistanceSpark : MonoBehaviour {
 		float force;
 		// Squared distance, used directly as the Coulomb denominator; ions sharing a position give
 		// zero and an infinite or NaN force.
-		float sqrDensity = Vector3.SqrMagnitude(position2 - position1);
+		float sqrDistance = Vector3.SqrMagnitude(position2 - position1);
 
         // The readout shows squared distance scaled down, e.g. 1400 becomes 2.
-        EquationDisplay.R = sqrDensity / 700.0f;
+        EquationDisplay.R = sqrDistance / 700.0f;
 
 		// Opposite charges give a negative product, so attraction is negative; e.g. k 1, charges
 		// +2 and -3 at squared distance 0.5 give -12.
-		force = (Game.instance.kMod + localKMod) * (( ion1.charge * ion2.charge ) / (sqrDensity));
+		force = (Game.instance.kMod + localKMod) * (( ion1.charge * ion2.charge ) / (sqrDistance));
 
 		return force;
 	}

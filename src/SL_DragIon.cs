@@ -43,10 +43,10 @@ public class SL_DragIon : MonoBehaviour
 		// Each frame while dragged. Keeps the ion on its starting depth plane so dragging works
 		// only in screen space.
 		while (isDrag) {
-			Vector3 tempMP = new Vector3(mousePosition.x, mousePosition.y, startPosition.z);
-			Vector3 tempPos = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
-			Vector3 direction = ((tempMP+offset)-tempPos).normalized;
-			direction = (tempMP + offset) - tempPos;
+			Vector3 mouseOnPlane = new Vector3(mousePosition.x, mousePosition.y, startPosition.z);
+			Vector3 flatPosition = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
+			Vector3 direction = ((mouseOnPlane+offset)-flatPosition).normalized;
+			direction = (mouseOnPlane + offset) - flatPosition;
 			// Movement along y is discarded, so the drag only follows the pointer horizontally.
 			direction.y = 0;
 			cc.Move (direction);

@@ -44,34 +44,34 @@ public class SmallMeter : MonoBehaviour
             {
                 // Values of 100 or more are shown as a two-digit mantissa with an E exponent in
                 // red.
-                string margaretThatcher = string.Format("{0:00.000}", Mathf.Abs(meterValue));
-                numbers[0].text = string.Empty + margaretThatcher[0];
-                numbers[1].text = string.Empty + margaretThatcher[1];
+                string valueText = string.Format("{0:00.000}", Mathf.Abs(meterValue));
+                numbers[0].text = string.Empty + valueText[0];
+                numbers[1].text = string.Empty + valueText[1];
                 numbers[2].text = ".";
-                numbers[3].text = string.Empty + margaretThatcher[2];
+                numbers[3].text = string.Empty + valueText[2];
                 numbers[4].fontSize = eFontSize;
                 numbers[4].text = "E";
                 numbers[4].GetComponent<Renderer>().material.color = Color.red;
                 numbers[5].GetComponent<Renderer>().material.color = Color.red;
 
-                float clownShoe = Mathf.Abs(meterValue);
-                string besoMainFighter = string.Empty + (clownShoe - (clownShoe % 100));
+                float absoluteValue = Mathf.Abs(meterValue);
+                string hundredsText = string.Empty + (absoluteValue - (absoluteValue % 100));
 
                 // Exponent comes from the digit count of the value floored to hundreds, e.g. 12345
                 // gives 12300, five digits, so 12.3E3.
-                numbers[5].text = string.Empty + (besoMainFighter.Length - 2);
+                numbers[5].text = string.Empty + (hundredsText.Length - 2);
             }
             else
             {
-                string joe = string.Format("{0:00.0000}", Mathf.Abs(meterValue));
+                string valueText = string.Format("{0:00.0000}", Mathf.Abs(meterValue));
                 numbers[4].GetComponent<Renderer>().material.color = Color.yellow;
                 numbers[5].GetComponent<Renderer>().material.color = Color.yellow;
                 numbers[4].fontSize = fontSize;
                 // The last formatted character is skipped, and digits go into slots in order,
                 // including the decimal point.
-                for (int i = 0; i < joe.Length - 1; i++)
+                for (int i = 0; i < valueText.Length - 1; i++)
                 {
-                    numbers[i].text = string.Empty + joe[i];
+                    numbers[i].text = string.Empty + valueText[i];
                 }
             }
         }

@@ -122,11 +122,11 @@ public class SparkLevel : Level {
     /// </summary>
     public float scuffRange = 25f;
 
-    private Vector3 lastUserKinectLeftKneePosition;
-    private Vector3 currentUserKinectLeftKneePosition;
+    private Vector3 lastUserKinectLeftHipPosition;
+    private Vector3 currentUserKinectLeftHipPosition;
 
-    private Vector3 lastUserKinectRightKneePosition;
-    private Vector3 currentUserKinectRightKneePosition;
+    private Vector3 lastUserKinectRightHipPosition;
+    private Vector3 currentUserKinectRightHipPosition;
 
     private Vector3 lastUserKinectLeftFootPosition;
     private Vector3 currentUserKinectLeftFootPosition;
@@ -150,8 +150,8 @@ public class SparkLevel : Level {
                 lastKinectCheck = Time.time;
                 if (WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton != null)
                 {
-                    currentUserKinectLeftKneePosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.LeftHip;
-                    lastUserKinectLeftKneePosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.LeftHip;
+                    currentUserKinectLeftHipPosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.LeftHip;
+                    lastUserKinectLeftHipPosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.LeftHip;
                 }
             }
         }
@@ -196,11 +196,11 @@ public class SparkLevel : Level {
                     if (WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton != null)
                     {
                         lastKinectCheck = Time.time;
-                        lastUserKinectLeftKneePosition = currentUserKinectLeftKneePosition;
-                        currentUserKinectLeftKneePosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.LeftHip;
+                        lastUserKinectLeftHipPosition = currentUserKinectLeftHipPosition;
+                        currentUserKinectLeftHipPosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.LeftHip;
 
-                        lastUserKinectRightKneePosition = currentUserKinectRightKneePosition;
-                        currentUserKinectRightKneePosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.RightHip;
+                        lastUserKinectRightHipPosition = currentUserKinectRightHipPosition;
+                        currentUserKinectRightHipPosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.RightHip;
 
                         lastUserKinectLeftFootPosition = currentUserKinectLeftFootPosition;
                         currentUserKinectLeftFootPosition = WELVEVELInput.instance.users[WELVEVELInput.instance.mouseUser].worldSkeleton.LeftFoot;
@@ -210,17 +210,17 @@ public class SparkLevel : Level {
 
                         // The else-if chain adds at most one scuff per check, whatever number of
                         // joints moved.
-                        if (Vector3.Distance(lastUserKinectRightKneePosition, currentUserKinectRightKneePosition) > distanceFootMovement && inScuffZone)
+                        if (Vector3.Distance(lastUserKinectRightHipPosition, currentUserKinectRightHipPosition) > distanceFootMovement && inScuffZone)
                         {
-                            Debug.Log("Right Knee Scuff: " + lastUserKinectRightKneePosition + "|"  + currentUserKinectRightKneePosition + "|" 
-                                + Vector3.Distance(lastUserKinectRightKneePosition, currentUserKinectRightKneePosition) );
+                            Debug.Log("Right Knee Scuff: " + lastUserKinectRightHipPosition + "|"  + currentUserKinectRightHipPosition + "|" 
+                                + Vector3.Distance(lastUserKinectRightHipPosition, currentUserKinectRightHipPosition) );
                             AddScuff();
                         }
                         else
-                        if (Vector3.Distance(lastUserKinectLeftKneePosition, currentUserKinectLeftKneePosition) > distanceFootMovement && inScuffZone)
+                        if (Vector3.Distance(lastUserKinectLeftHipPosition, currentUserKinectLeftHipPosition) > distanceFootMovement && inScuffZone)
                         {
-                            Debug.Log("Left Knee Scuff: " + lastUserKinectLeftKneePosition + "|"  + currentUserKinectLeftKneePosition + "|" 
-                                + Vector3.Distance(lastUserKinectLeftKneePosition, currentUserKinectLeftKneePosition) );
+                            Debug.Log("Left Knee Scuff: " + lastUserKinectLeftHipPosition + "|"  + currentUserKinectLeftHipPosition + "|" 
+                                + Vector3.Distance(lastUserKinectLeftHipPosition, currentUserKinectLeftHipPosition) );
                             AddScuff();
                         }
                         else
@@ -274,24 +274,24 @@ public class SparkLevel : Level {
                         // world, then keeps y from the user's world position and z on the cursor
                         // plane.
                         Vector3 position;
-                        Vector2 temp;
+                        Vector2 handPoint;
                         if (WELVEVELInput.instance.users[0].mainHand == 0)
                         {
-                            temp = new Vector2(WELVEVELInput.instance.users[0].worldSkeleton.RightHand.x, WELVEVELInput.instance.users[0].worldSkeleton.RightHand.y);
+                            handPoint = new Vector2(WELVEVELInput.instance.users[0].worldSkeleton.RightHand.x, WELVEVELInput.instance.users[0].worldSkeleton.RightHand.y);
                         }
                         else
                         {
-                            temp = new Vector2(WELVEVELInput.instance.users[0].worldSkeleton.LeftHand.x, WELVEVELInput.instance.users[0].worldSkeleton.LeftHand.y);
+                            handPoint = new Vector2(WELVEVELInput.instance.users[0].worldSkeleton.LeftHand.x, WELVEVELInput.instance.users[0].worldSkeleton.LeftHand.y);
                         }
                         // Source rect: x spans roomMin..roomMax (1.9 wide by default); y runs from
                         // the head down by head-to-hips height.
-                        Rect a = new Rect(roomMin, WELVEVELInput.instance.users[0].worldSkeleton.Head.y,
+                        Rect roomRect = new Rect(roomMin, WELVEVELInput.instance.users[0].worldSkeleton.Head.y,
                                         Mathf.Abs(roomMax - roomMin), Mathf.Abs(WELVEVELInput.instance.users[0].worldSkeleton.Head.y - WELVEVELInput.instance.users[0].worldSkeleton.Hips.y));
                         // Target rect runs from the screen's left edge to the orb's screen x, so
                         // the hand cannot be mapped past the orb.
-                        Rect b = new Rect(0, 0, Camera.main.WorldToScreenPoint(orb.transform.position).x, Screen.height);
-                        Vector2 relativeTempPoint = WELVEVELInput.relativeRectPosition(temp, a, b, true);
-                        position = new Vector3(relativeTempPoint.x, relativeTempPoint.y, WELVEVELInput.instance.cursorOptions.cursorScreenPlane);
+                        Rect screenRect = new Rect(0, 0, Camera.main.WorldToScreenPoint(orb.transform.position).x, Screen.height);
+                        Vector2 screenPoint = WELVEVELInput.relativeRectPosition(handPoint, roomRect, screenRect, true);
+                        position = new Vector3(screenPoint.x, screenPoint.y, WELVEVELInput.instance.cursorOptions.cursorScreenPlane);
                         position = Camera.main.ScreenToWorldPoint(position);
                         position = new Vector3(position.x, WELVEVELInput.instance.users[0].worldPosition.y, WELVEVELInput.instance.cursorOptions.cursorScreenPlane);
                         hand.transform.position = position;
@@ -299,11 +299,11 @@ public class SparkLevel : Level {
                         if (tempOutputTextDeleteMe != null)
                         {
                             tempOutputTextDeleteMe.text = string.Empty;
-                            tempOutputTextDeleteMe.text += "\n tp:" + temp.ToString();
-                            tempOutputTextDeleteMe.text += "\n sc:" + relativeTempPoint.ToString();
+                            tempOutputTextDeleteMe.text += "\n tp:" + handPoint.ToString();
+                            tempOutputTextDeleteMe.text += "\n sc:" + screenPoint.ToString();
                             tempOutputTextDeleteMe.text += "\n hc:" + position.ToString();
-                            tempOutputTextDeleteMe.text += "\n rb:" + a.ToString();
-                            tempOutputTextDeleteMe.text += "\n sb:" + b.ToString();
+                            tempOutputTextDeleteMe.text += "\n rb:" + roomRect.ToString();
+                            tempOutputTextDeleteMe.text += "\n sb:" + screenRect.ToString();
                         }
                     }
                 }

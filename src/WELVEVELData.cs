@@ -129,16 +129,16 @@ public class WELVEVELData : MonoBehaviour {
 		return Log("null", eventName, eventData);
 	}
 
-    void LogJSON(List<LogObject> _lo)
+    void LogJSON(List<LogObject> logs)
     {
         string json = string.Empty;
 
         using (StreamWriter sw = new StreamWriter(Application.persistentDataPath + "/test.json"))
         using (JsonWriter writer = new JsonTextWriter(sw))
         {
-            json = JsonConvert.SerializeObject(_lo);
+            json = JsonConvert.SerializeObject(logs);
 
-            _JSONSerializer.Serialize(writer, _lo);
+            _JSONSerializer.Serialize(writer, logs);
         }
     }
     

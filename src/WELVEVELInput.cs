@@ -354,27 +354,27 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
         //if something is tracked now for this user
         if (users[user] != null && kinect2Sensor.GetUsersCount() > user)
         {
-            long p=kinect2Sensor.GetUserIdByIndex(user);
-            users[user].worldSkeleton.Hips = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.SpineBase);
-            users[user].worldSkeleton.Spine = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.SpineMid);
-            users[user].worldSkeleton.CenterShoulders = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.SpineShoulder);
-            users[user].worldSkeleton.Head = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.Head);
-            users[user].worldSkeleton.LeftShoulder = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.ShoulderLeft);
-            users[user].worldSkeleton.LeftElbow = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.ElbowLeft);
-            users[user].worldSkeleton.LeftWrist = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.WristLeft);
-            users[user].worldSkeleton.LeftHand = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.HandLeft);
-            users[user].worldSkeleton.RightShoulder = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.ShoulderRight);
-            users[user].worldSkeleton.RightElbow = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.ElbowRight);
-            users[user].worldSkeleton.RightWrist = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.WristRight);
-            users[user].worldSkeleton.RightHand = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.HandRight);
-            users[user].worldSkeleton.LeftHip = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.HipLeft);
-            users[user].worldSkeleton.LeftKnee = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.KneeLeft);
-            users[user].worldSkeleton.LeftAnkle = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.AnkleLeft);
-            users[user].worldSkeleton.LeftFoot = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.FootLeft);
-            users[user].worldSkeleton.RightHip = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.HipRight);
-            users[user].worldSkeleton.RightKnee = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.KneeRight);
-            users[user].worldSkeleton.RightAnkle = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.AnkleRight);
-            users[user].worldSkeleton.RightFoot = kinect2Sensor.GetJointPosition(p, (int)KinectInterop.JointType.FootRight);
+            long userId = kinect2Sensor.GetUserIdByIndex(user);
+            users[user].worldSkeleton.Hips = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.SpineBase);
+            users[user].worldSkeleton.Spine = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.SpineMid);
+            users[user].worldSkeleton.CenterShoulders = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.SpineShoulder);
+            users[user].worldSkeleton.Head = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.Head);
+            users[user].worldSkeleton.LeftShoulder = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.ShoulderLeft);
+            users[user].worldSkeleton.LeftElbow = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.ElbowLeft);
+            users[user].worldSkeleton.LeftWrist = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.WristLeft);
+            users[user].worldSkeleton.LeftHand = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.HandLeft);
+            users[user].worldSkeleton.RightShoulder = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.ShoulderRight);
+            users[user].worldSkeleton.RightElbow = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.ElbowRight);
+            users[user].worldSkeleton.RightWrist = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.WristRight);
+            users[user].worldSkeleton.RightHand = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.HandRight);
+            users[user].worldSkeleton.LeftHip = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.HipLeft);
+            users[user].worldSkeleton.LeftKnee = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.KneeLeft);
+            users[user].worldSkeleton.LeftAnkle = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.AnkleLeft);
+            users[user].worldSkeleton.LeftFoot = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.FootLeft);
+            users[user].worldSkeleton.RightHip = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.HipRight);
+            users[user].worldSkeleton.RightKnee = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.KneeRight);
+            users[user].worldSkeleton.RightAnkle = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.AnkleRight);
+            users[user].worldSkeleton.RightFoot = kinect2Sensor.GetJointPosition(userId, (int)KinectInterop.JointType.FootRight);
             users[user].localSkeleton = LocalizeSkeleton(users[user].worldSkeleton);
         }else
         {
