@@ -68,7 +68,7 @@ public class BirdSpawner : MonoBehaviour {
             // Birds start at x = -200, left of where the cloud can move.
             Vector3 vBirdPos = new Vector3(-200, randomY, zPosition);
 
-            Transform bird = Instantiate(BirdPrefab, vBirdPos, Quaternion.identity) as Transform;          
+            Transform bird = Instantiate(BirdPrefab, vBirdPos, Quaternion.identity);          
             // Parenting to the spawner is what lets ClearBirds find every bird.
             bird.transform.parent = transform;
             BirdScript birdScript = bird.GetComponent<BirdScript>();

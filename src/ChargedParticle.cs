@@ -249,7 +249,7 @@ public class ChargedParticle : MonoBehaviour
 	{
 		if (mergeOnCollision)
 		{
-			ChargedParticle p = collision.gameObject.GetComponent("ChargedParticle") as ChargedParticle;
+			ChargedParticle p = collision.gameObject.GetComponent<ChargedParticle>();
 			if (p == null)
 			{
 				return;

@@ -91,7 +91,7 @@ public class LL_SparkMaker : MonoBehaviour{
 		if(f < -1*sparkCutoff){			
 			BalanceCharges(start, target);
 			
-			GameObject spark = GameObject.Instantiate(sparkPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject spark = GameObject.Instantiate(sparkPrefab, Vector3.zero, Quaternion.identity);
 			// f is negative here, so the scale shrinks as attraction grows; F -20 adds -2.1 to x
 			// and y.
 			spark.transform.localScale += new Vector3(0.0f + (0.1f*f - 0.1f), 0.0f + (0.1f*f - 0.1f), 0.0f);
@@ -117,9 +117,9 @@ public class LL_SparkMaker : MonoBehaviour{
 	/// </summary>
 	private IEnumerator ReEnableSpark()
 	{
-		((VignetteAndChromaticAberration)Camera.main.GetComponent(typeof(VignetteAndChromaticAberration))).enabled=true;
+		Camera.main.GetComponent<VignetteAndChromaticAberration>().enabled=true;
 		yield return new WaitForSeconds(1.3f);
-		((VignetteAndChromaticAberration)Camera.main.GetComponent(typeof(VignetteAndChromaticAberration))).enabled=false;
+		Camera.main.GetComponent<VignetteAndChromaticAberration>().enabled=false;
 		bPauseSpark = false;
 	}
 	/// <summary>

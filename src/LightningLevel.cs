@@ -187,7 +187,7 @@ public class LightningLevel : DragonLevel {
 	{
 		
 		// A missing key reads as 0, which would stop all moving objects through SetMovingSpeed.
-		movingSpeedMul = (float)PlayerPrefs.GetFloat ("movingSpeedMul");
+		movingSpeedMul = PlayerPrefs.GetFloat ("movingSpeedMul");
 		// A missing key reads as 0, so that tree line is off.
 		arrTreeLevels [0] = PlayerPrefs.GetInt ("treeline0") == 1? true: false;
 		arrTreeLevels [1] = PlayerPrefs.GetInt ("treeline1") == 1? true: false;
@@ -289,7 +289,7 @@ public class LightningLevel : DragonLevel {
 			GameObject.Destroy (dragon.gameObject);
 		}
 
-		GameObject dragonObj = Instantiate (dragonPrefab, dragonStartPosition, Quaternion.identity) as GameObject;
+		GameObject dragonObj = Instantiate (dragonPrefab, dragonStartPosition, Quaternion.identity);
 		dragonObj.transform.parent = this.transform;
 		dragon = dragonObj.GetComponent<LL_Dragon>();
 
@@ -551,7 +551,7 @@ public class LightningLevel : DragonLevel {
 			WELVEVELData.instance.Log(Game.instance.userID, "LL_TotalDragonHits", _dragonHits.ToString());
 			// With zero attempts this is a float division by zero and logs NaN or Infinity rather
 			// than throwing.
-			WELVEVELData.instance.Log(Game.instance.userID, "LL_DragonHitRate", ((float)_dragonHits/(float)_attempts).ToString());
+			WELVEVELData.instance.Log(Game.instance.userID, "LL_DragonHitRate", ((float)_dragonHits/_attempts).ToString());
 		}
 		
 		if (WELVEVELData.instance != null) 
@@ -594,7 +594,7 @@ public class LightningLevel : DragonLevel {
 		if(WELVEVELData.instance != null)
 		{
 			WELVEVELData.instance.Log(Game.instance.userID, "LL_Attempts", _attempts.ToString());
-			WELVEVELData.instance.Log(Game.instance.userID, "LL_HitRate", ((float)_dragonHits/(float)_attempts).ToString());
+			WELVEVELData.instance.Log(Game.instance.userID, "LL_HitRate", ((float)_dragonHits/_attempts).ToString());
 			
 			WELVEVELData.instance.Log(Game.instance.userID, "LL_LevelComplete", string.Empty);
 		}

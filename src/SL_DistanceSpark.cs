@@ -75,7 +75,7 @@ public class SL_DistanceSpark : MonoBehaviour {
 
 			
 
-			GameObject spark = Instantiate (sparkPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject spark = Instantiate (sparkPrefab, Vector3.zero, Quaternion.identity);
 
             if (Game.instance.sounds.zap != null)
             {

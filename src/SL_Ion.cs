@@ -49,11 +49,11 @@ public class SL_Ion : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		UpdateChargeText ((float)charge);
+		UpdateChargeText (charge);
 	}
 	
 	public void UpdateChargeText(){
-		UpdateChargeText ((float)charge);
+		UpdateChargeText (charge);
 	}
 
 	public void UpdateChargeText(float meterValue)

@@ -135,13 +135,13 @@ public class SL_Spark : MonoBehaviour {
 
 			for (int i = 0; i < particles.Length; i++)
 			{
-				Vector3 position = Vector3.Lerp(startPoint, endPoint, oneOverZigs * (float)i);
+				Vector3 position = Vector3.Lerp(startPoint, endPoint, oneOverZigs * i);
 				Vector3 offset = new Vector3(noise.Noise(timex + position.x, timex + position.y, timex + position.z),
 				                             noise.Noise(timey + position.x, timey + position.y, timey + position.z),
 				                             noise.Noise(timez + position.x, timez + position.y, timez + position.z));
 				// Noise grows with distance from the start, so the first point stays pinned and
 				// the far end wanders most.
-				position += (offset * scale * ((float)i * oneOverZigs)); 
+				position += (offset * scale * (i * oneOverZigs)); 
 				
 				particles[i].position = position;
 				particles[i].color = Color.white;

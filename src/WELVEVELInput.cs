@@ -308,7 +308,7 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
     private void SendMouseDown(GameObject target, int userId)
     {
         target.SendMessage("OnMouseDown");
-        cursors[0].GetComponent<WELVEVELCursor>().SetTransition(1f);
+        cursors[0].SetTransition(1f);
         users[userId].clickTransition = false;
     }
 
@@ -427,8 +427,8 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
             users[i].click = false;
             users[i].clickHold = false;
             users[i].clickTransition = false;
-            cursors[i].GetComponent<WELVEVELCursor>().cursorState = WELVEVELCursor.CursorState.Open;
-            cursors[i].GetComponent<WELVEVELCursor>().SetTransition(1f);
+            cursors[i].cursorState = WELVEVELCursor.CursorState.Open;
+            cursors[i].SetTransition(1f);
 
             if (Physics.Raycast(Camera.main.ScreenPointToRay(users[i].position), out hit, Mathf.Infinity))
             {
@@ -445,8 +445,8 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
             users[i].click = true;
             users[i].clickHold = true;
             users[i].clickTransition = false;
-            cursors[i].GetComponent<WELVEVELCursor>().cursorState = WELVEVELCursor.CursorState.Closed;
-            cursors[i].GetComponent<WELVEVELCursor>().SetTransition(1f);
+            cursors[i].cursorState = WELVEVELCursor.CursorState.Closed;
+            cursors[i].SetTransition(1f);
         }
         else if (users[i].position.x >= Camera.main.pixelRect.x && users[i].position.y >= Camera.main.pixelRect.y && users[i].position.x <= Camera.main.pixelRect.width && users[i].position.y <= Camera.main.pixelRect.height)
         {
