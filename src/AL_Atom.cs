@@ -216,8 +216,6 @@ public class AL_Atom : MonoBehaviour
 
 	IEnumerator AnimateGrow()
 	{
-		// currentSize is never read.
-		Vector3 currentSize = Vector3.up*100;
 		while(electronGrow)
 		{
 			for (int a = 0; a < electronCount; a++)

@@ -184,8 +184,7 @@ public class ChargedParticle : MonoBehaviour
 				minDist = Mathf.Min(minDist, r2);
 			}
 
-			Vector3 dir = force * result;
-			total += dir;
+			total += force * result;
 		}
 
 		return total;

@@ -150,16 +150,14 @@ public class EquationBalancer : MonoBehaviour
 	{
 		// A linear map divided by (max-min)(scaleMax-scaleMin)/3, e.g. value 1.26, min 0.01, max
 		// 2.5, scaleMax 20, scaleMin 0.2 gives about 0.28.
-		float scale = ((value - min) / ((max - min) * (scaleMax - scaleMin) / 3f)) + scaleMin;
-		return scale;
+		return ((value - min) / ((max - min) * (scaleMax - scaleMin) / 3f)) + scaleMin;
 	}
 	void Reset()
 	{
-		float one = 1;
-		Q2 = one;
-		R = one;
-		Q = one;
-		E = one;
+		Q2 = 1;
+		R = 1;
+		Q = 1;
+		E = 1;
 		
 		// The setters above already set scales; these lines then restore the sizes captured in
 		// Start.

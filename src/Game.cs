@@ -539,8 +539,7 @@ public class Game : MonoBehaviour
 
         for (int i = 0; i < levels.Length; i++)
         {
-            Level l = levels[i];
-            l.gameObject.SetActive(false);
+            levels[i].gameObject.SetActive(false);
         }
 
         GarbageCollection();

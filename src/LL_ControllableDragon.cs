@@ -99,16 +99,12 @@ public class LL_ControllableDragon : LL_Dragon{
 		
 		float fBorderSizeYBottom = 0.1f;
 		float fBorderSizeYTop = 0.75f;
-		float p = fBorderSizeYTop-fBorderSizeYBottom;
 		screenPosition.y = Mathf.Clamp(screenPosition.y, fBorderSizeYBottom, fBorderSizeYTop);
 		screenPosition.y = screenPosition.y.Remap(fBorderSizeYBottom, fBorderSizeYTop, 0, 1);
 		
 		
 		Vector2 transformOffset = new Vector2(1-screenPosition.x, screenPosition.y);
-		Vector2 newPosition = new Vector2(a.x + ((b.x-a.x)*transformOffset.y), a.y + ((b.y-a.y)*transformOffset.y));
-		
-		 
-		return newPosition;
+		return new Vector2(a.x + ((b.x-a.x)*transformOffset.y), a.y + ((b.y-a.y)*transformOffset.y));
 				
 	}
 	

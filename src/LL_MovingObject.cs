@@ -61,7 +61,7 @@ public class LL_MovingObject : MonoBehaviour{
 			int repIndex = replaceSection+1;
 			if(repIndex>=sections.Length-1)repIndex = 0;
 			Section repSection = sections[repIndex];
-			float dist2Move = repSection.section.position.x - sections[1].startX; ;
+			float dist2Move = repSection.section.position.x - sections[1].startX;
 			
 			Debug.Log("res " + replaceSection);
 			sections[replaceSection].section.position += new Vector3(dist2Move, 0, 0);

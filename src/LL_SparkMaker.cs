@@ -66,14 +66,11 @@ public class LL_SparkMaker : MonoBehaviour{
 			pos2 = new Vector3(ion2.transform.position.x, ion2.transform.position.y, 0.0f);
 		}
 		
-		float f = 0.0f;
-		// Uses squared distance, giving an inverse-square force; coincident ions give sqrDistance of 0 and
-		// an infinite or NaN result.
+		// Uses squared distance, giving an inverse-square force; coincident ions give sqrDistance
+		// of 0 and an infinite or NaN result.
 		float sqrDistance = Vector3.SqrMagnitude(pos2 - pos1);
 		// Opposite charges give a negative F, so attraction is the negative side.
-		f = (Game.instance.kMod + localKMod)*(ion1.charge * ion2.charge / sqrDistance);
-		
-		return f;
+		return (Game.instance.kMod + localKMod)*(ion1.charge * ion2.charge / sqrDistance);
 	}
 	
 	/// <summary>

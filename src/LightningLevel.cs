@@ -93,7 +93,7 @@ public class LightningLevel : DragonLevel {
 	{
 		if (so.transform.childCount > 0) 
 		{
-			Transform child = so.transform.GetChild (0).transform;
+			Transform child = so.transform.GetChild (0);
 			// Reparented before Destroy so the old child stops counting under the holder at once,
 			// since Destroy only takes effect at the end of the frame.
 			child.parent = Game.instance.objectsToBeDeleted.transform;
@@ -111,9 +111,8 @@ public class LightningLevel : DragonLevel {
 		if (level != -1) 
 		{
 			Transform tShockableObject = Instantiate (prefShockableObjects [0]);
-			Transform tShockableObjectPivot = tShockableObject;
-			tShockableObjectPivot.position = so.transform.position;
-			tShockableObjectPivot.parent = so.transform;
+			tShockableObject.position = so.transform.position;
+			tShockableObject.parent = so.transform;
 
 			Debug.Log (so.transform.localScale);
 			Debug.Log (so.arrScales [level]);
@@ -121,7 +120,7 @@ public class LightningLevel : DragonLevel {
 			so.transform.localScale = Vector3.one * so.arrScales [level];
 			Debug.Log (so.transform.localScale.ToString ("F3"));
 
-			LL_DynamicShockableObject dso = tShockableObjectPivot.GetComponent<LL_DynamicShockableObject> ();
+			LL_DynamicShockableObject dso = tShockableObject.GetComponent<LL_DynamicShockableObject> ();
 			dso.level = this;
 
 			// The same index picks both textures, so arrTexBefore and arrTexShocked must be equal

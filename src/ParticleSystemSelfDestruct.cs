@@ -4,11 +4,9 @@ public class ParticleSystemSelfDestruct : MonoBehaviour {
 
 	void Start () 
 	{
-		ParticleSystem particleSystem = this.GetComponent<ParticleSystem> ();
-		
 		// Destroys the whole object once the system's duration elapses, so effects built from this
 		// prefab clean themselves up.
-		Destroy (this.gameObject, particleSystem.duration);
+		Destroy (this.gameObject, this.GetComponent<ParticleSystem> ().duration);
 	}
 
 	void Update () {

@@ -25,8 +25,7 @@ public class SL_DistanceSpark : MonoBehaviour {
 		foreach (SL_Ion ionA in universe.particles) { 
 			foreach (SL_Ion ionB in universe.particles) {
 				if (ionA != ionB) {
-                    float tempF = GetF(ionA, ionB);
-                    EquationDisplay.E = tempF;
+                    EquationDisplay.E = GetF(ionA, ionB);
                     EquationDisplay.Q = Mathf.Abs(ionA.charge) / 2.0f;
                     EquationDisplay.Q2 = Mathf.Abs(ionB.charge) / 2.0f;
 					CheckForSpark(ionA, ionB);
@@ -48,7 +47,6 @@ public class SL_DistanceSpark : MonoBehaviour {
 			position2 = new Vector3 (ion2.transform.position.x, ion2.transform.position.y, 0);
 		}
 
-		float force;
 		// Squared distance, used directly as the Coulomb denominator; ions sharing a position give
 		// zero and an infinite or NaN force.
 		float sqrDistance = Vector3.SqrMagnitude(position2 - position1);
@@ -58,9 +56,7 @@ public class SL_DistanceSpark : MonoBehaviour {
 
 		// Opposite charges give a negative product, so attraction is negative; e.g. k 1, charges
 		// +2 and -3 at squared distance 0.5 give -12.
-		force = (Game.instance.kMod + localKMod) * (( ion1.charge * ion2.charge ) / (sqrDistance));
-
-		return force;
+		return (Game.instance.kMod + localKMod) * (( ion1.charge * ion2.charge ) / (sqrDistance));
 	}
 
 	public bool CheckForSpark(SL_Ion start, SL_Ion target){

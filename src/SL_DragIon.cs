@@ -45,8 +45,7 @@ public class SL_DragIon : MonoBehaviour
 		while (isDrag) {
 			Vector3 mouseOnPlane = new Vector3(mousePosition.x, mousePosition.y, startPosition.z);
 			Vector3 flatPosition = new Vector3(this.transform.position.x, this.transform.position.y, startPosition.z);
-			Vector3 direction = ((mouseOnPlane+offset)-flatPosition).normalized;
-			direction = (mouseOnPlane + offset) - flatPosition;
+			Vector3 direction = (mouseOnPlane + offset) - flatPosition;
 			// Movement along y is discarded, so the drag only follows the pointer horizontally.
 			direction.y = 0;
 			cc.Move (direction);

@@ -84,7 +84,7 @@ public class SL_Universe : MonoBehaviour
 			
 			// Only the magnitude of the charge is used here, with the sign applied through the
 			// direction below.
-			float magnitudeOfForce = GameManager.kModifier * (Mathf.Abs (particle.charge) * 1.0f) / (distance * distance);
+			float magnitudeOfForce = GameManager.kModifier * Mathf.Abs (particle.charge) / (distance * distance);
 			
 			Vector3 directionOfForce = position - particle.position;
 			directionOfForce.Normalize ();
@@ -93,9 +93,7 @@ public class SL_Universe : MonoBehaviour
 			if (particle.charge < 0) {
 				directionOfForce *= -1.0f;
 			}
-			Vector3 currentForce = magnitudeOfForce * directionOfForce;
-
-			total += currentForce;
+			total += magnitudeOfForce * directionOfForce;
 		}
 
 		return total;

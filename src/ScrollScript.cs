@@ -7,8 +7,7 @@ public class ScrollScript : MonoBehaviour {
     public float speed = 1;
 	// Use this for initialization
 	void Start () {
-        Renderer rend = GetComponent<Renderer>();
-        m = rend.material;
+        m = GetComponent<Renderer>().material;
 	}
 	
 	// Update is called once per frame

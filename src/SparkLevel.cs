@@ -599,7 +599,6 @@ public class SparkLevel : Level {
 
     public bool IsAllWin()
     {
-        bool returnValue = true;
         for (int i = 0; i < questions.Length; i++)
         {
             if (questions[i].isWin == false)
@@ -607,7 +606,7 @@ public class SparkLevel : Level {
                 return false;
             }
         }
-        return returnValue;
+        return true;
     }
 
     public IEnumerator RunSimulation()

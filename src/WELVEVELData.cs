@@ -118,8 +118,7 @@ public class WELVEVELData : MonoBehaviour {
             if (Time.time - pulse.lastPulse > pulse.timeBetweenPulses)
             {
                 pulse.lastPulse = Time.time;
-                string data = string.Empty;
-                Log(pulse.eventName, data);
+                Log(pulse.eventName, string.Empty);
             }
         }
 	}
@@ -222,13 +221,11 @@ public class WELVEVELData : MonoBehaviour {
     /// </summary>
     public static string EncodeCSV(string data)
     {
-        data = data.Replace(",", commaEscapeString);
-        return data;
+        return data.Replace(",", commaEscapeString);
     }
     public static string DecodeCSV(string data)
     {
-        data = data.Replace(commaEscapeString, ",");
-        return data;
+        return data.Replace(commaEscapeString, ",");
     }
     public void CreateFile()
     {
@@ -245,8 +242,7 @@ public class WELVEVELData : MonoBehaviour {
 
     public static string GenerateGUID()
     {
-        string formatted = WELVEVELData.GetTimeStamp() + "." + instance.machineID;
-        return formatted;
+        return WELVEVELData.GetTimeStamp() + "." + instance.machineID;
     }
 
     public static string GetTimeStamp()

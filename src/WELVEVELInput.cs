@@ -526,10 +526,7 @@ public class WELVEVELInput : MonoBehaviour //also for mouse and kinect input
                     for (int i = 0; i < numUsers; i++)
                     {
                         FillSkeletonData(i);
-                        if (SetMainHand(i))
-                        {
-
-                        }
+                        SetMainHand(i);
                         UpdateKinectPosition(i);
                         ProcessClicks(i);
                     }
