@@ -275,7 +275,7 @@ public class SparkLevel : Level {
                         // plane.
                         Vector3 position;
                         Vector2 handPoint;
-                        if (WELVEVELInput.instance.users[0].mainHand == 0)
+                        if (WELVEVELInput.instance.users[0].mainHand == WELVEVELInput.KinectUser.Hand.Right)
                         {
                             handPoint = new Vector2(WELVEVELInput.instance.users[0].worldSkeleton.RightHand.x, WELVEVELInput.instance.users[0].worldSkeleton.RightHand.y);
                         }
