@@ -81,7 +81,7 @@ public class MoveDragon : MonoBehaviour {
 	
 	protected virtual void CheckCongruency()
 	{
-		bool returnValue = false;
+		bool isCongruent = false;
 		
 		Vector3 vDragonWorldPos = Camera.main.ViewportToWorldPoint(vPosition);
 		vDragonWorldPos.y = dragon.CalculateDragonPosition(vPosition).y;
@@ -96,7 +96,7 @@ public class MoveDragon : MonoBehaviour {
 		{
 			if (tCongruency == hit.transform) 
 			{
-				returnValue = true;
+				isCongruent = true;
 			}
 		}
 		
@@ -105,7 +105,7 @@ public class MoveDragon : MonoBehaviour {
 		// would go.
 		tHand.transform.position = new Vector3(vDragonWorldPosDepth.x, dragon.CalculateDragonPosition(vPosition).y, vDragonWorldPosDepth.z);
 		
-		if (returnValue == false) 
+		if (isCongruent == false) 
 		{
 			tCongruency.gameObject.GetComponent<Renderer>().enabled = true;
 			tHand.gameObject.SetActive(true);
@@ -121,7 +121,7 @@ public class MoveDragon : MonoBehaviour {
 			tHand.gameObject.SetActive(false);
 		}
 
-		bIsCongruent = returnValue;
+		bIsCongruent = isCongruent;
 	}
 	
 	void MoveArrows()

@@ -144,7 +144,7 @@ public class MoveDragonPush : MoveDragon {
 		// This object's x,y should match the hand's onscreen position. Find the z coord by casting a ray.
 		
 		// Select an object 1000 in front of the camera and push in
-		bool returnValue = false;
+		bool isCongruent = false;
 		
 		Vector3 vDragonWorldPos = InteractionManager.Instance.GetRightHandScreenPos ();
 
@@ -164,11 +164,11 @@ public class MoveDragonPush : MoveDragon {
 		{
 			if (tCongruency == hit.transform) 
 			{
-				returnValue = true;
+				isCongruent = true;
 			}
 		}
 		
-		if (returnValue == false) 
+		if (isCongruent == false) 
 		{
 			tCongruency.gameObject.GetComponent<Renderer>().enabled = true;
 			tHand.gameObject.SetActive(true);
@@ -184,6 +184,6 @@ public class MoveDragonPush : MoveDragon {
 			tHand.gameObject.SetActive(true);
 		}
 		
-		bIsCongruent = returnValue;
+		bIsCongruent = isCongruent;
 	}
 }
