@@ -188,10 +188,10 @@ public class LightningLevel : DragonLevel {
 		// A missing key reads as 0, which would stop all moving objects through SetMovingSpeed.
 		movingSpeedMul = PlayerPrefs.GetFloat ("movingSpeedMul");
 		// A missing key reads as 0, so that tree line is off.
-		arrTreeLevels [0] = PlayerPrefs.GetInt ("treeline0") == 1? true: false;
-		arrTreeLevels [1] = PlayerPrefs.GetInt ("treeline1") == 1? true: false;
-		arrTreeLevels [2] = PlayerPrefs.GetInt ("treeline2") == 1? true: false;
-		arrTreeLevels [3] = PlayerPrefs.GetInt ("treeline3") == 1? true: false;
+		arrTreeLevels [0] = PlayerPrefs.GetInt ("treeline0") == 1;
+		arrTreeLevels [1] = PlayerPrefs.GetInt ("treeline1") == 1;
+		arrTreeLevels [2] = PlayerPrefs.GetInt ("treeline2") == 1;
+		arrTreeLevels [3] = PlayerPrefs.GetInt ("treeline3") == 1;
 		
 		base.InitSettings ();
 	}
