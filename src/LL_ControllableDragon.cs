@@ -94,8 +94,8 @@ public class LL_ControllableDragon : LL_Dragon{
 	/// </summary>
 	public Vector2 CalculateDragonPosition(Vector3 screenPosition)
 	{
-		Vector2 a = minMaxControlPositions[0];
-		Vector2 b = minMaxControlPositions[1];
+		Vector2 minPosition = minMaxControlPositions[0];
+		Vector2 maxPosition = minMaxControlPositions[1];
 		
 		float fBorderSizeYBottom = 0.1f;
 		float fBorderSizeYTop = 0.75f;
@@ -104,7 +104,7 @@ public class LL_ControllableDragon : LL_Dragon{
 		
 		
 		Vector2 transformOffset = new Vector2(1-screenPosition.x, screenPosition.y);
-		return new Vector2(a.x + ((b.x-a.x)*transformOffset.y), a.y + ((b.y-a.y)*transformOffset.y));
+		return new Vector2(minPosition.x + ((maxPosition.x-minPosition.x)*transformOffset.y), minPosition.y + ((maxPosition.y-minPosition.y)*transformOffset.y));
 				
 	}
 	
